@@ -1,0 +1,37 @@
+using System;
+
+namespace GooglePlayGames
+{
+    /// <summary>
+    /// Source of sign-in account data and tokens. The Set and Add methods configure requests, and
+    /// FetchTokens returns an int through its callback.
+    /// </summary>
+    internal interface TokenClient
+    {
+        string GetEmail();
+
+        string GetAuthCode();
+
+        string GetIdToken();
+
+        void GetAnotherServerAuthCode(bool reAuthenticateIfNeeded, Action<string> callback);
+
+        void Signout();
+
+        void SetRequestAuthCode(bool flag, bool forceRefresh);
+
+        void SetRequestEmail(bool flag);
+
+        void SetRequestIdToken(bool flag);
+
+        void SetWebClientId(string webClientId);
+
+        void SetAccountName(string accountName);
+
+        void AddOauthScopes(params string[] scopes);
+
+        void SetHidePopups(bool flag);
+
+        void FetchTokens(bool silent, Action<int> callback);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using InfiniteRunner.Game;
+
+namespace InfiniteRunner.Player
+{
+	public class Momentum : MonoBehaviour {
+	}
+}

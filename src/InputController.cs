@@ -1,0 +1,173 @@
+using UnityEngine;
+using InfiniteRunner.Player;
+using InfiniteRunner.Game;
+
+public class InputController : MonoBehaviour 
+{
+    public static InputController instance;
+
+    private PlayerController playerController;
+	private GameManager gameManager;
+
+    private Vector2[] fingerDown = new Vector2[5];
+    private Vector2[] fingerUp = new Vector2[5];
+    private bool[] acceptInput = new bool[5];
+
+    private const float SWIPE_THRESHOLD = 30f;
+    private const bool detectSwipeOnlyAfterRelease = false;
+
+    public void Awake()
+    {
+        instance = this;
+    }
+
+	public void Start()
+	{
+		gameManager = GameManager.instance;
+	}
+
+    public void SetPlayerController()
+    {
+        if (playerController == null)
+        {
+            playerController = PlayerController.instance;
+        }
+    }
+
+    /// <summary>
+    /// playerController must be set through SetPlayerController before countdown or play, or these
+    /// calls throw NullReferenceException.
+    /// </summary>
+    public void Update()
+    {
+		if (gameManager.gameState == GameState.Countdown)
+		{			
+			// During countdown, a single touch or any key counts as held and is reported every
+			// frame. The return skips swipe and key actions.
+			bool anyButtonPressed = false;
+
+			if (_Cn.IsMobile ()) {
+				if (Input.touchCount == 1)
+					anyButtonPressed = true;
+			} else {
+				if (Input.anyKey)
+					anyButtonPressed = true;
+			}
+		
+			if (anyButtonPressed) {
+				playerController.UpdateCountdownLogic (true);
+			} else {
+				playerController.UpdateCountdownLogic (false);
+			}
+
+			return;
+		}
+
+		// Outside active play, input is handled only while a tutorial is running.
+		if (gameManager.gameState != GameState.Active && gameManager.TutorialType == TutorialType.None)	
+			return;
+        if (_Cn.IsMobile())
+        {
+            // Slots are indexed by position in the touch list, and the arrays hold five.
+            for (int i = 0; i < Input.touches.Length; i++)
+            {
+                Touch t = Input.touches[i];
+
+                if (t.phase == TouchPhase.Began)
+                {
+                    // fingerUp keeps the start point of the touch, and fingerDown follows its
+                    // current position.
+                    acceptInput[i] = true;
+                    fingerUp[i] = t.position;
+                    fingerDown[i] = t.position;
+                }
+                else if (acceptInput[i])
+                {
+                    fingerDown[i] = t.position;
+                    CheckSwipe(i);
+                }
+            }
+        }
+        else
+        {
+
+            // Slot changes and jump/slide are checked separately, so one frame can trigger one of
+            // each.
+            if (Input.GetButtonDown("LeftSlot"))
+                playerController.ChangeSlots(false);
+            else if (Input.GetButtonDown("RightSlot"))
+                playerController.ChangeSlots(true);
+
+            if (Input.GetButtonDown("Jump"))
+                playerController.Jump(playerController.transform.position.y);
+            else if (Input.GetButtonDown("Slide"))
+                playerController.Slide();    
+        }
+
+    }
+
+    /// <summary>
+    /// The larger axis wins once it passes 30 pixels. For example, a move of (20, -45) is a
+    /// downward swipe and slides. Equal axes trigger nothing. After a swipe acceptInput stays
+    /// false, so one touch gives at most one action.
+    /// </summary>
+    private void CheckSwipe(int index)
+    {
+        if (VerticalMove(index) > SWIPE_THRESHOLD && VerticalMove(index) > HorizontalValMove(index))
+        {
+            acceptInput[index] = false;
+            if (fingerDown[index].y - fingerUp[index].y > 0)
+            {
+                OnSwipeUp();
+            }
+            else if (fingerDown[index].y - fingerUp[index].y < 0)
+            {
+                OnSwipeDown();
+            }
+            fingerUp[index] = fingerDown[index];
+        }
+        else if (HorizontalValMove(index) > SWIPE_THRESHOLD && HorizontalValMove(index) > VerticalMove(index))
+        {
+            acceptInput[index] = false;
+            if (fingerDown[index].x - fingerUp[index].x > 0)
+            {
+                OnSwipeRight();
+            }
+            else if (fingerDown[index].x - fingerUp[index].x < 0)
+            {
+                OnSwipeLeft();
+            }
+            fingerUp[index] = fingerDown[index];
+        }
+    }
+
+    private float VerticalMove(int index)
+    {
+        return Mathf.Abs(fingerDown[index].y - fingerUp[index].y);
+    }
+
+    private float HorizontalValMove(int index)
+    {
+        return Mathf.Abs(fingerDown[index].x - fingerUp[index].x);
+    }
+
+    private void OnSwipeUp()
+    {
+        playerController.Jump(playerController.transform.position.y);
+    }
+
+    private void OnSwipeDown()
+    {
+        playerController.Slide();
+    }
+
+    private void OnSwipeLeft()
+    {
+        playerController.ChangeSlots(false);
+    }
+
+    private void OnSwipeRight()
+    {
+        playerController.ChangeSlots(true);
+    }
+}

@@ -1,0 +1,125 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+
+public class PersistentUI : MonoBehaviour {
+	/// <summary>
+	/// Set in Awake, so the last instance to wake is the one other scripts reach.
+	/// </summary>
+	public static PersistentUI instance;
+
+	[Header("Info Panel")]
+	[SerializeField]
+	private GameObject infoPanel;
+	[SerializeField]
+	private Text infoPanelText;
+
+	[SerializeField]
+	private GameObject loader;
+	[SerializeField]
+	private Text loaderText;
+
+	[Header("Overlay")]
+	[SerializeField]
+	private Image overlay;
+
+	private bool hideSoon;
+
+	private void Awake() {
+		instance = this;
+	}
+
+	public void ShowInfoPanel(string content) {
+		infoPanelText.gameObject.SetActive(true);
+		infoPanelText.text = content;
+
+		loader.SetActive(false);
+		infoPanel.SetActive(true);
+	}
+	/// <summary>
+	/// A timeToHide of zero or less, including the default -1, leaves the loader up with no
+	/// timeout.
+	/// </summary>
+	public void ShowInfoLoader(string text, float timeToHide=-1) {
+		infoPanelText.gameObject.SetActive(false);
+		loader.SetActive(true);
+		infoPanel.SetActive(true);
+
+		loaderText.text = text;
+
+		if (0 < timeToHide) {
+			hideSoon = true;
+			StartCoroutine(HideAfter(timeToHide));
+		}
+	}
+	/// <summary>
+	/// Hide clears hideSoon, so a loader closed before the wait ends does not turn into the error
+	/// panel.
+	/// </summary>
+	private IEnumerator HideAfter(float timeToHide) {
+		yield return new WaitForSeconds(timeToHide);
+		if (hideSoon) {
+			this.Hide();
+			this.ShowInfoPanel(_Cn.text_error_loader);
+		}
+	}
+
+	public void Hide() {
+		infoPanelText.gameObject.SetActive(true);
+		loader.SetActive(false);
+		infoPanel.SetActive(false);
+
+		hideSoon = false;
+	}
+
+	public void ShowOverlay(bool active, float time, bool backSmooth) {
+		StartCoroutine(Overlay(active, time, backSmooth));
+	}
+	/// <summary>
+	/// Alpha changes by 1/time per second; with time 0.5 each fade takes about half a second.
+	/// Without backSmooth the alpha snaps to the opposite end: 0 after fading in, 1 after fading
+	/// out.
+	/// </summary>
+	private IEnumerator Overlay(bool active, float time, bool backSmooth) {
+		Color tempColor = overlay.color;
+		
+		if (active) {
+			while (overlay.color.a < 1) {
+				tempColor.a += (1/time) * Time.deltaTime;
+				overlay.color = tempColor;
+				yield return null;
+			}
+		} else {
+			while (overlay.color.a > 0) {
+				tempColor.a -= (1/time) * Time.deltaTime;
+				overlay.color = tempColor;
+
+				yield return null;
+			}
+		}
+
+		if (backSmooth) {
+			if (active) {
+				while (overlay.color.a > 0) {
+					tempColor.a -= (1/time) * Time.deltaTime;
+					overlay.color = tempColor;
+					yield return null;
+				}
+			} else {
+				while (overlay.color.a < 1) {
+					tempColor.a += (1/time) * Time.deltaTime;
+					overlay.color = tempColor;
+					yield return null;
+				}
+			}
+		} else {
+			if (active) {
+				tempColor.a = 0;
+				overlay.color = tempColor;
+			} else {
+				tempColor.a = 1;
+				overlay.color = tempColor;
+			}
+		}
+	}
+}
