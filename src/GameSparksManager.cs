@@ -569,7 +569,7 @@ public class GameSparksManager : MonoBehaviour, INetwork
         using (RTData sendRTData = RTData.Get())
         {
             ArraySegment<byte> Bytes = new ArraySegment<byte>(collArray);
-            InfiniteRunner.Game.GameManager.instance.SendRTData((int)RPC_ACTION.Collidable, GameSparksRT.DeliveryIntent.RELIABLE, Bytes);
+            InfiniteRunner.Game.GameManager.instance.SendRTData((int)RPC_ACTION.SendCollidables, GameSparksRT.DeliveryIntent.RELIABLE, Bytes);
         }
     }
     public void RPC_Send_DeactivateCollidable(int collIndex)

@@ -72,8 +72,8 @@ public class PersistentUI : MonoBehaviour {
 		hideSoon = false;
 	}
 
-	public void ShowOverlay(bool active, float time, bool backSmooth) {
-		StartCoroutine(Overlay(active, time, backSmooth));
+	public void ShowOverlay(bool isCurtainShown, float fillTime, bool addDelay) {
+		StartCoroutine(Overlay(isCurtainShown, fillTime, addDelay));
 	}
 	/// <summary>
 	/// Alpha changes by 1/time per second; with time 0.5 each fade takes about half a second.

@@ -7,7 +7,7 @@ public class TextCountSmooth : MonoBehaviour
 {
     public static IEnumerator CountTo(Text label,
                                       int curValue, int target, float duration,
-                                      int showDigits)
+                                      int showDigits = _Cn.digits_5)
     {
         int start = curValue;
         // Progress stays below 1, so the loop frames never show the target; the final assignment

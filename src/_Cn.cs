@@ -180,7 +180,7 @@ public class _Cn
 	/// <param name="addLeadingZero">If true, a leading zero will be added if the value is below 10.</param>
 	/// <param name="withSeconds">If false, the seconds are left out, otherwise they will be rendered, too.</param>
 	/// <returns>The human readable string in format 'Xh Ym' (with seconds: 'Xh Ym Zs') </returns>
-	public static string TransformFloatIntoTime(float t, bool addLeadingZero, bool withSeconds)
+	public static string TransformFloatIntoTime(float t, bool addLeadingZero = false, bool withSeconds = false)
 	{
 		// TimeSpan.Hours wraps at 24, so whole days are dropped: 90000 s gives "1h 0m", not 25
 		// hours.

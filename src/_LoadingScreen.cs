@@ -53,7 +53,7 @@ public class _LoadingScreen : MonoBehaviour
 
         // With a non-async LoadScene, the scene is finished loading on the next frame, which is
         // why each step waits a frame.
-        SceneManager.LoadScene((int)Level.Interface , LoadSceneMode.Additive);
+        SceneManager.LoadScene((int)Level.MainScene , LoadSceneMode.Additive);
 
         yield return new WaitForEndOfFrame();
 

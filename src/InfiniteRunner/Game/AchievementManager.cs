@@ -160,7 +160,7 @@ namespace InfiniteRunner.Game
 
 		}
 
-		public void CompleteAchievement(AchievementTitle completedAchEnumTitle, bool newAchievement, bool considerDailyMission = true)
+		public void CompleteAchievement(AchievementTitle completedAchEnumTitle, bool newAchievement = true, bool considerDailyMission = true)
 		{
 
 			// A completed daily mission only pays out, and is not stored as an achievement under

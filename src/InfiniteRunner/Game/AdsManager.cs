@@ -80,7 +80,7 @@ namespace InfiniteRunner.Game
             return rewardBasedVideo.IsLoaded();
         }
 
-        public void ShowAd(bool r)
+        public void ShowAd(bool r = false)
         {
             var audioManager = AudioManager.instance;
             revive = r;

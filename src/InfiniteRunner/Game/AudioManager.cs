@@ -5,58 +5,6 @@ using UnityEngine;
 namespace InfiniteRunner.Game
 {
     /// <summary>
-    /// Order matters only within the switches that map each value to a clip; PlaySoundEffect and
-    /// PlayCrowd both return without playing for values they do not list, so a new member needs a
-    /// case added there as well.
-    /// </summary>
-    public enum SoundEffects
-    {
-        ObjectHitVehicles,
-        ObjectHitWood,
-        ObjectHitMetal,
-        ObjectHitWater,
-        ObjectHitAbyssMale,
-        ObjectHitAbyssFemale,
-        CoinSoundEffect,
-        magnetCollection,
-        wingsCollection,
-        doubleCoinCollection,
-        doubleScoreCollection,
-        SkipassSoundEffect,
-        GameOverSoundEffect,
-        GUIButtonAction,
-        GUIButtonBack,
-        GUINextButtonShop,
-        GUIMenuBackgroundMusic,
-        GUIButtonEquip,
-        GUIButtonBuy,
-        PowerUpUpgrade,
-        CrowdMenu,
-        CrowdGo,
-        ChangeLane,
-        JoeyRampPipe,
-        AnukRampPipe,
-        AmakRampPipe,
-        MissxRampPipe,
-        LukeRampPipe,
-        ShilaRampPipe,
-        DrenRampPipe,
-        YetiRampPipe,
-        JumpNormal,
-        Land,
-        GrindSnow,
-        GrindNoSnow,
-        RampUp,
-        Ride,
-        Duck,
-        StartSceneWind,
-        BoardDrop,
-        Footsteps,
-        HighscoreEffect,
-        HighscoreCheering
-    };
-
-    /// <summary>
     /// Expects at least 13 AudioSource components on the same GameObject: index 0 is in-game music,
     /// 1 menu music, 2 crowd, and 3 to 12 form the sound effect pool.
     /// </summary>

@@ -5,10 +5,6 @@ using UnityEngine;
 
 namespace InfiniteRunner.Game
 {
-    public enum BoardName
-    {
-    }
-
     [System.Serializable]
     public class Board
     {

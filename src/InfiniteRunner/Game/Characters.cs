@@ -5,10 +5,6 @@ using UnityEngine;
 
 namespace InfiniteRunner.Game
 {
-    public enum CharName
-    {
-    }
-
     [System.Serializable]
     public class Character
     {

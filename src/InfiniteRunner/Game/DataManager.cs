@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using InfiniteRunner.Game.GUI;
 using InfiniteRunner.Player;
-using LowPoly;
 using SIS;
 using UnityEngine;
 
@@ -219,7 +218,7 @@ namespace InfiniteRunner.Game {
       CanvasLogicInGame.instance.SetScoreMultiplier(GetScoreMultiplier(true));
     }
 
-    public int GetScoreMultiplier(bool withIngame) {
+    public int GetScoreMultiplier(bool withIngame = false) {
       return scoreMultGame * (withIngame ? scoreMultGamePowerup : 1);
     }
 

@@ -6,7 +6,6 @@ using GameSparks.Api.Responses;
 using InfiniteRunner.Game.GUI;
 using InfiniteRunner.Game.GUI.Lobby;
 using InfiniteRunner.Game.GUI.Podium;
-using InfiniteRunner.Game.Localization;
 using InfiniteRunner.InfiniteGenerator;
 using InfiniteRunner.InfiniteObjects;
 using InfiniteRunner.Player;
@@ -226,10 +225,10 @@ namespace InfiniteRunner.Game
 
         public IEnumerator Co_StartGame(GameStartFrom replayState)
         {
-            // GameStartFrom.Start skips the wind sound, the start-button event, the countdown and
+            // GameStartFrom.Revive skips the wind sound, the start-button event, the countdown and
             // the ramp animation, and it also keeps the traveled sections and achievement counters
             // from being reset.
-            if(replayState != GameStartFrom.Start)
+            if(replayState != GameStartFrom.Revive)
             {
                 audioManager.PlaySoundEffect(SoundEffects.StartSceneWind);
                 if(OnStartButton != null)
@@ -279,7 +278,7 @@ namespace InfiniteRunner.Game
 
         private void ResetData(GameStartFrom replayState)
         {
-            if(replayState != GameStartFrom.Start)
+            if(replayState != GameStartFrom.Revive)
             {
                 dataManager.SetRewardedVideoShownThisRun(false);
                 traveledSections = new bool[Enum.GetValues(typeof(SectionType)).Length];
@@ -408,7 +407,7 @@ namespace InfiniteRunner.Game
             inputController.enabled = true;
             inputController.SetPlayerController();
             
-            if (replayState == GameStartFrom.Start)
+            if (replayState == GameStartFrom.Revive)
                 yield break;
 
                 audioManager.PlayCrowd(SoundEffects.CrowdGo);
@@ -436,7 +435,7 @@ namespace InfiniteRunner.Game
 
         private IEnumerator PlayerStartAnimation(GameStartFrom replayState)
         {
-            if (replayState == GameStartFrom.Start)
+            if (replayState == GameStartFrom.Revive)
             {
                 playerController.StartGame();
                 yield break;
@@ -707,7 +706,7 @@ namespace InfiniteRunner.Game
             }
 
             dataManager.AddToCoins(coinValue, primaryCoin, true);
-            CanvasLogicInGame.instance.SetCoinCount(dataManager.GetLevelCoins(primaryCoin ? Currencies.coins : Currencies.skipasses, true), primaryCoin);
+            CanvasLogicInGame.instance.SetCoinCount(dataManager.GetLevelCoins(primaryCoin ? Currencies.coins : Currencies.skipass, true), primaryCoin);
         }
 
         public int GetMyRank()
@@ -938,7 +937,7 @@ namespace InfiniteRunner.Game
             Time.timeScale = 1f;
         }
 
-        public void RestartGame(bool start)
+        public void RestartGame(bool outGameRestart)
         {
             // Restarting from pause first clears the pause and ends the run as a quit, so the
             // game-over effects and the death event fire before the reset.
@@ -950,7 +949,7 @@ namespace InfiniteRunner.Game
                 GameOver(GameOverType.Quit, false);
             }
             ResetGame();
-            if (start)
+            if (outGameRestart)
                 StartGame(GameStartFrom.Menu);
         }
 
@@ -983,7 +982,7 @@ namespace InfiniteRunner.Game
 
         }
 
-        public void BackToMainMenu(bool fromGame)
+        public void BackToMainMenu(bool isGame)
         {
             if (GamePaused)
             {
@@ -993,7 +992,7 @@ namespace InfiniteRunner.Game
                 GameOver(GameOverType.Quit, false);
             }
 
-            if (fromGame)
+            if (isGame)
             {
                 ResetGame();
                 audioManager.PlayCrowd(SoundEffects.CrowdMenu);

@@ -49,7 +49,7 @@ namespace InfiniteRunner.InfiniteGenerator
 
         #endregion
 
-        [HideInInspector]
+        [field: HideInInspector]
         public List<GameplayObject> GameplayObjectsList { get; private set; }
 
         public float finishLinePositionZ { get; private set; }

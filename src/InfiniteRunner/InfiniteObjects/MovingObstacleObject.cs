@@ -2,7 +2,6 @@ using System.Collections;
 using InfiniteRunner.Game;
 using InfiniteRunner.Player;
 using UnityEngine;
-using Sound3D = SoundManager.Sound3D;
 
 namespace InfiniteRunner.InfiniteObjects
 {

@@ -36,7 +36,7 @@ namespace InfiniteRunner.Player {
     /// SetNewBoard
     /// replaces the board mesh, material and children; if isUI == true the new children are moved to the 3D GUI layer
     /// </summary>
-    public void SetNewBoard(GameObject newBoardPrefab, bool isUI) {
+    public void SetNewBoard(GameObject newBoardPrefab, bool isUI = true) {
       if (boardMesh == null || boardRenderer == null) {
         boardMesh = boardObj.GetComponent<MeshFilter>();
         boardRenderer = boardObj.GetComponent<MeshRenderer>();

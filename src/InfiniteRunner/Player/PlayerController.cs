@@ -89,7 +89,7 @@ namespace InfiniteRunner.Player
         public float TotalMoveDistReference_Unscaled { get; private set; }
         public SlotPosition CurrentSlotPosition { get; private set; }
         public float NextHorizontalPosition { get; private set; }
-        [HideInInspector]
+        [field: HideInInspector]
         public bool IsSliding { get; private set; }
         private PowerUpManager thisPowerUpManager;
         public CharManager charManager { get; private set; }
@@ -657,7 +657,7 @@ namespace InfiniteRunner.Player
                             ParticleSystem.EmissionModule sparkEmission = grindSparkles.emission;
                             if(sparkEmission.enabled == false) {
                                 sparkEmission.enabled = true;
-                                if(IsOwner) audioManager.PlaySoundEffect(hit.transform.tag.Contains("GrindNoSnow") ? SoundEffects.GrindNoSnow : SoundEffects.Grind);
+                                if(IsOwner) audioManager.PlaySoundEffect(hit.transform.tag.Contains("GrindNoSnow") ? SoundEffects.GrindNoSnow : SoundEffects.GrindSnow);
                             }
                         }
                     }
@@ -891,7 +891,7 @@ namespace InfiniteRunner.Player
                     OnLaneChanged();
             }
 
-            if(gameManager.gameState == GameState.Off) { 
+            if(gameManager.gameState == GameState.Inactive) { 
                 // After the game ends, the rider is still simulated only while airborne, so that a
                 // pit fall finishes.
                 isPlayerActive = InAir(); // keep falling after the game has ended
@@ -1099,7 +1099,7 @@ namespace InfiniteRunner.Player
         }
 
         //changes the lane of the player, with the option of an animation or not
-        public void ChangeSlots(bool right, bool smooth, bool withAnimation) 
+        public void ChangeSlots(bool right, bool smooth = true, bool withAnimation = true) 
         {
             // During a tutorial, only the requested direction is accepted, and doing it resumes
             // the game. Every other input is ignored.
@@ -1521,7 +1521,7 @@ namespace InfiniteRunner.Player
 
         protected void StartAnimationTrigger(MyAnimationTriggers anim, bool adjustSpeed) // track transitions with animator.IsInTransition(0)
         {
-            if(m_Animator != null && gameManager.gameState != GameState.Off) {
+            if(m_Animator != null && gameManager.gameState != GameState.Inactive) {
                 // Trigger playback is sped up to 1.6x at maximum speed when requested.
                 float animSpeed = adjustSpeed ? 1f + GetCurrentSpeedMultiplier0to1() * 0.6f : 1f;
                 m_Animator.SetTrigger(Animator.StringToHash(anim.ToString()));
@@ -1945,7 +1945,7 @@ namespace InfiniteRunner.Player
                         sparkEmission.enabled = false;
                     }
                     if(gameManager.gameState == GameState.Active) { // don't redo sound if this 'pause' is actually crash
-                        audioManager.StopSoundEffect(prevHitTransform.transform.tag.Contains("GrindNoSnow") ? SoundEffects.GrindNoSnow : SoundEffects.Grind);
+                        audioManager.StopSoundEffect(prevHitTransform.transform.tag.Contains("GrindNoSnow") ? SoundEffects.GrindNoSnow : SoundEffects.GrindSnow);
                     }
                 }
             }
@@ -1963,7 +1963,7 @@ namespace InfiniteRunner.Player
                         sparkEmission.enabled = true;
                     }
                     if(gameManager.gameState == GameState.Active) { // don't redo sound if this 'unpause' is actually revive
-                        audioManager.PlaySoundEffect(prevHitTransform.transform.tag.Contains("GrindNoSnow") ? SoundEffects.GrindNoSnow : SoundEffects.Grind);
+                        audioManager.PlaySoundEffect(prevHitTransform.transform.tag.Contains("GrindNoSnow") ? SoundEffects.GrindNoSnow : SoundEffects.GrindSnow);
                     }
                 }
             }
@@ -1979,8 +1979,8 @@ namespace InfiniteRunner.Player
                 }
             }
 
-            // Pause freezes the rider only in Passive or later states.
-            if(gameManager.gameState >= GameState.Passive) {
+            // Pause freezes the rider only in StartAnimation or later states.
+            if(gameManager.gameState >= GameState.StartAnimation) {
                 isPlayerActive = !paused;
             }
         }

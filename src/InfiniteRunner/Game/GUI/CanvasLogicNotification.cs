@@ -89,7 +89,7 @@ namespace InfiniteRunner.Game.GUI
         /// Queued items are replayed through this same method after the previous one hides, so they
         /// take the visible path once isNotificationHidden is true again.
         /// </summary>
-        public void ShowNotificationPanel(string descriptionText, int rewardAmount, bool isAchievement)
+        public void ShowNotificationPanel(string descriptionText, int rewardAmount = 0, bool isAchievement = false)
         {
             //In case a Notification is already being displayed, add the Notification to a list that will be displayed after.
             if (!isNotificationHidden)

@@ -2,7 +2,6 @@ using InfiniteRunner.Game.GUI;
 using UnityEngine;
 using System.Collections;
 using InfiniteRunner.Game.GUI.Lobby;
-using MarchingBytes;
 using UnityEngine.SocialPlatforms;
 using InfiniteRunner.Game.GUI.Podium;
 using InfiniteRunner.Game.GUI.CharOverlay;
@@ -152,17 +151,17 @@ namespace InfiniteRunner.Game.GUI
 
                 case ClickType.Pause:
                     audioManager.PlaySoundEffect(SoundEffects.GUIButtonAction);
-                    StartCoroutine(GameManager.instance.PauseGame(isPausing: true, isTutorial: false, tutorialType: TutorialType.None));
+                    StartCoroutine(GameManager.instance.PauseGame(pause: true, tutType: TutorialType.None));
                     break;
 
                 case ClickType.ResumeCross:
                     audioManager.PlaySoundEffect(SoundEffects.GUIButtonBack);
-                    StartCoroutine(GameManager.instance.PauseGame(isPausing: false, isTutorial: false, tutorialType: TutorialType.None));
+                    StartCoroutine(GameManager.instance.PauseGame(pause: false, tutType: TutorialType.None));
                     break;
 
                 case ClickType.ResumeButton:
                     audioManager.PlaySoundEffect(SoundEffects.GUIButtonAction);
-                    StartCoroutine(GameManager.instance.PauseGame(isPausing: false, isTutorial: false, tutorialType: TutorialType.None));
+                    StartCoroutine(GameManager.instance.PauseGame(pause: false, tutType: TutorialType.None));
                     break;
 
                 case ClickType.Missions:
@@ -188,7 +187,7 @@ namespace InfiniteRunner.Game.GUI
                     yield return new WaitForSeconds(0.4f);
                     GUIStateMachine.instance.ChangeGUIState(GUIState.MainMenu);
                     LobbyManagerUI.instance.Deactivate();
-                    GameManager.instance.DeactivateMultiplayer(outGameRestart: true);
+                    GameManager.instance.DeactivateMultiplayer(backToSingleplayer: true);
                     break;
 
                 case ClickType.BackFromPodium:
@@ -244,7 +243,7 @@ namespace InfiniteRunner.Game.GUI
                     yield return new WaitForSeconds(0.4f);
                     // The run is ended and DataManager.GameOver runs before the score is compared,
                     // so the comparison sees the values those calls leave behind.
-                    GameManager.instance.GameOver(GameOverType.Quit, isTutorial: false);
+                    GameManager.instance.GameOver(GameOverType.Quit, waitForFrame: false);
                     DataManager.instance.GameOver();
                     if (DataManager.instance.GetScore() > 0)
                     {

@@ -19,7 +19,7 @@ namespace InfiniteRunner.Game.GUI
         
         /// <summary>
         /// Indexed by (int)SettingsState, so the array must hold an entry for every state up to
-        /// MaxValue.
+        /// MaxSettingsState.
         /// </summary>
         public Canvas[] panels = new Canvas[3];
 
@@ -39,9 +39,9 @@ namespace InfiniteRunner.Game.GUI
 			// OnEnter runs on the NoState panel before the whole settings canvas is hidden.
 			ShowSettingsPanel(SettingsState.NoState, true);
 			EnableSettingsPanel(false);
-			// Every state from SettingsMenu up to, but not including, MaxValue is hidden and gets
+			// Every state from SettingsMenu up to, but not including, MaxSettingsState is hidden and gets
 			// OnLeave.
-			for (SettingsState state = SettingsState.SettingsMenu; state < SettingsState.MaxValue; state++)
+			for (SettingsState state = SettingsState.SettingsMenu; state < SettingsState.MaxSettingsState; state++)
 				ShowSettingsPanel(state, false);
 		}
 
@@ -79,7 +79,7 @@ namespace InfiniteRunner.Game.GUI
 
 			// The flag is set from whichever state is passed in, shown or hidden. After a change
 			// it reflects the newly shown state, because that call comes second.
-			if (state == SettingsState.SettingsMenu || state == SettingsState.MenuState)
+			if (state == SettingsState.SettingsMenu || state == SettingsState.NoState)
 			{
 				canGoBackToMainMenu = true;
 			}

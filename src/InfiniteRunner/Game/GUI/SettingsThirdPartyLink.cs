@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GUIDropDown;
 using InfiniteRunner.Game;
 using System;
 using VacuumShaders.CurvedWorld;

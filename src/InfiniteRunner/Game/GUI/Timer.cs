@@ -79,7 +79,7 @@ namespace InfiniteRunner.Game.GUI
 				// Check if we exceed 99 minutes
 				if(timer.Elapsed.TotalMinutes > 99)
 				{
-					Debug.LogError("TIME SHOULD NOT EXCEED 99 minutes!");
+					UnityEngine.Debug.LogError("TIME SHOULD NOT EXCEED 99 minutes!");
 					// Stop
 					timer.Stop();
 					return;

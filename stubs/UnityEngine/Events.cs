@@ -1,0 +1,36 @@
+// Stand-in for part of the Unity engine: UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T0>).
+// Listeners added at run time, as AddListener does in Unity; Instantiate does not copy them.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEventBase
+    {
+        internal readonly List<Delegate> m_Listeners = new List<Delegate>();
+        public void RemoveAllListeners() { m_Listeners.Clear(); }
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { m_Listeners.Add(call); }
+        public void RemoveListener(UnityAction call) { m_Listeners.Remove(call); }
+        public void Invoke()
+        {
+            foreach (Delegate d in m_Listeners.ToArray()) ((UnityAction)d)();
+        }
+    }
+
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { m_Listeners.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate d in m_Listeners.ToArray()) ((UnityAction<T0>)d)(arg0);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+// Stand-in for part of the Unity engine: UnityEngine.SocialPlatforms, which the game only imports
+// (one real type so the namespace exists).
+namespace UnityEngine.SocialPlatforms
+{
+    public enum TimeScope { Today = 0, Week = 1, AllTime = 2 }
+}
