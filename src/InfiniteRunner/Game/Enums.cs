@@ -15,7 +15,7 @@ namespace InfiniteRunner.Game
 	/// Values start at 1, so a zero Currencies value matches no named member.
 	/// </summary>
 	public enum Currencies		{ coins = 1, skipass = 2 }
-    public enum GameStartFrom       { Revive, Restart, Menu }
+    public enum GameStartFrom       { Revive, Restart, Menu, Start }
     public enum GameOverType        { WallFlat, WallRound, Pit, Moving, Quit }
 	public enum SectionType			{ Forest, Canyon, Lift, Village, Funpark, Cave }
 

@@ -225,10 +225,10 @@ namespace InfiniteRunner.Game
 
         public IEnumerator Co_StartGame(GameStartFrom replayState)
         {
-            // GameStartFrom.Revive skips the wind sound, the start-button event, the countdown and
+            // GameStartFrom.Start skips the wind sound, the start-button event, the countdown and
             // the ramp animation, and it also keeps the traveled sections and achievement counters
             // from being reset.
-            if(replayState != GameStartFrom.Revive)
+            if(replayState != GameStartFrom.Start)
             {
                 audioManager.PlaySoundEffect(SoundEffects.StartSceneWind);
                 if(OnStartButton != null)
@@ -278,7 +278,7 @@ namespace InfiniteRunner.Game
 
         private void ResetData(GameStartFrom replayState)
         {
-            if(replayState != GameStartFrom.Revive)
+            if(replayState != GameStartFrom.Start)
             {
                 dataManager.SetRewardedVideoShownThisRun(false);
                 traveledSections = new bool[Enum.GetValues(typeof(SectionType)).Length];
@@ -407,7 +407,7 @@ namespace InfiniteRunner.Game
             inputController.enabled = true;
             inputController.SetPlayerController();
             
-            if (replayState == GameStartFrom.Revive)
+            if (replayState == GameStartFrom.Start)
                 yield break;
 
                 audioManager.PlayCrowd(SoundEffects.CrowdGo);
@@ -435,7 +435,7 @@ namespace InfiniteRunner.Game
 
         private IEnumerator PlayerStartAnimation(GameStartFrom replayState)
         {
-            if (replayState == GameStartFrom.Revive)
+            if (replayState == GameStartFrom.Start)
             {
                 playerController.StartGame();
                 yield break;
@@ -923,7 +923,7 @@ namespace InfiniteRunner.Game
             // A real-time wait is used because the slow motion started just above would stretch a
             // scaled wait.
             yield return new WaitForSecondsRealtime(0.1f);
-            StartGame(GameStartFrom.Revive);
+            StartGame(GameStartFrom.Start);
         }
         public IEnumerator SlomoAfterReviveAndPause()
         {
