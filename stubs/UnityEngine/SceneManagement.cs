@@ -85,7 +85,21 @@ namespace UnityEngine.SceneManagement
             return new AsyncOperation();
         }
 
-        internal static SceneData ActiveScene() { return s_Loaded.Count > 0 ? s_Loaded[0] : null; }
+        static SceneData s_Active;
+
+        // The active scene gets the objects scripts instantiate: the one set while it stays loaded, else the first loaded.
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (scene.m_Data == null || !s_Loaded.Contains(scene.m_Data)) return false;
+            s_Active = scene.m_Data;
+            return true;
+        }
+
+        internal static SceneData ActiveScene()
+        {
+            if (s_Active != null && s_Loaded.Contains(s_Active)) return s_Active;
+            return s_Loaded.Count > 0 ? s_Loaded[0] : null;
+        }
 
         internal static SceneData SceneForNewObject()
         {

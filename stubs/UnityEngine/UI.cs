@@ -98,8 +98,21 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
-        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+
+        // A new text raises onValueChanged, as Unity's does (typing sets it one character at a time).
+        public string text
+        {
+            get { return m_Text; }
+            set
+            {
+                if (m_Text == (value ?? "")) return;
+                m_Text = value ?? "";
+                onValueChanged.Invoke(m_Text);
+            }
+        }
     }
 
     public class ScrollRect : UIBehaviour { }

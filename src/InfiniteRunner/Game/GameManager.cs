@@ -141,6 +141,10 @@ namespace InfiniteRunner.Game
             snowFallMenu = Camera.main.transform.Find("Snowfall_Menu").gameObject;
             snowFallIngame = Camera.main.transform.Find("Snowfall_Ingame").gameObject;
 
+            // The models go to the active scene; the loading screen's, active until now, is unloaded
+            // once the game is loaded and would take them with it.
+            UnityEngine.SceneManagement.SceneManager.SetActiveScene(gameObject.scene);
+
             // Menu
             menuPlayer = Instantiate(Characters.instance.shopContainer, new Vector3(0f, 9f, -11.54f), Quaternion.identity);
 

@@ -1846,8 +1846,8 @@ namespace InfiniteRunner.Player
                                 achievementManager.CompleteAchievement(AchievementTitle.MoneyMagnet);
                             }
                         }
-                        // usedPowerUps is created only in a non-menu reset. This indexing assumes
-                        // that a reset has already happened.
+                        // usedPowerUps is created with the controller (the first run starts from the
+                        // menu) and again at every non-menu reset.
                         usedPowerUps[0] = true;
                         break;
                     case PowerUpTypes.DoubleCoin:
@@ -1999,7 +1999,7 @@ namespace InfiniteRunner.Player
             achDict[AchVars.distance_tempSlotChange] = (int)TotalMoveDistance;
         }
 
-        bool[] usedPowerUps;  // which powerups were used in this run
+        bool[] usedPowerUps = new bool[Enum.GetValues(typeof(PowerUpTypes)).Length - 1];  // which powerups were used in this run
         public void TestBoostFunction1() {
             TargetOffsetDist += 12.5f;
         }
