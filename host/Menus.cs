@@ -93,7 +93,8 @@ namespace Host
 
             GameObject leaderboard = Ui.Obj("Leaderboard", t, false);
             LeaderboardGUI board = leaderboard.AddComponent<LeaderboardGUI>();
-            Ui.Set(board, "leaderboardCellView", Engine.Prefab("Entry", go => Ui.Fill(go.AddComponent<LeaderboardCellView>())).GetComponent<LeaderboardCellView>());
+            // A row's highlight (the player's own rows) prints as its text.
+            Ui.Set(board, "leaderboardCellView", Engine.Prefab("Entry", go => Ui.Fill(go.AddComponent<LeaderboardCellView>()).topItemBg.AddComponent<Text>().text = "highlighted").GetComponent<LeaderboardCellView>());
             Ui.Set(board, "loader", Loader(leaderboard.transform, "loader", "Loading...").gameObject);
             Ui.Fill(board);
             Ui.Click(leaderboard.transform, ClickType.HideLeaderboard);

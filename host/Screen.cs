@@ -52,6 +52,8 @@ namespace Host
 
         public static string Print()
         {
+            // A video ad covers the whole screen while it plays.
+            if (GoogleMobileAds.Api.RewardBasedVideoAd.Instance.IsShowing) return "== Ad ==\n  a rewarded video is playing\n";
             var sb = new StringBuilder();
             foreach (GameObject go in VisibleObjects())
             {

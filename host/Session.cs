@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using GameSparks.Core;
+using GoogleMobileAds.Api;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,7 +18,7 @@ namespace Host
         public const string Usage =
             "options: --save DIR (save folder, default ./save) --device ID --play ACCOUNT --seed N --version V\n" +
             "actions: tap NAME | type FIELD TEXT | swipe left|right|up|down | hold SECONDS | wait SECONDS\n" +
-            "         background | foreground | offline | online | screen | quit";
+            "         back | background | foreground | offline | online | screen | quit | opponent join|leave";
 
         // Each action lets this much game time pass, so taps in a row are not debounced as one.
         const float ActionSeconds = 0.25f;
@@ -100,11 +101,15 @@ namespace Host
                     case "foreground": background = false; Engine.ApplicationPause(false); break;
                     case "offline": Engine.Reachability = NetworkReachability.NotReachable; break;
                     case "online": Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork; break;
+                    // Another phone looking for the same multiplayer race, and leaving it (stubs/GameSparks/Opponent.cs).
+                    case "opponent": Opponent(rest); break;
+                    // The phone's back button: it closes a video ad before its end (the game has no back handling).
+                    case "back": if (!background && RewardBasedVideoAd.Instance.IsShowing) RewardBasedVideoAd.Instance.Close(); break;
                     case "tap": Play(() => Tap(rest)); break;
                     case "type": Play(() => Type(rest)); break;
                     case "swipe": Play(() => Swipe(rest)); break;
                     case "hold": Play(() => Hold(Seconds(rest))); break;
-                    default: throw new Refused("unknown action '" + words[0] + "' (tap, type, swipe, hold, wait, background, foreground, offline, online, screen, quit)");
+                    default: throw new Refused("unknown action '" + words[0] + "' (tap, type, swipe, hold, wait, back, background, foreground, offline, online, screen, quit, opponent)");
                 }
                 Run(ActionSeconds);
             }
@@ -133,9 +138,17 @@ namespace Host
             return s;
         }
 
+        static void Opponent(string what)
+        {
+            if (what == "join" && !GameSparks.RT.StandInOpponent.Join()) throw new Refused("no race for the opponent to join (nobody is looking for one, or it is in one)");
+            if (what == "leave" && !GameSparks.RT.StandInOpponent.Leave()) throw new Refused("the opponent is in no race");
+            if (what != "join" && what != "leave") throw new Refused("opponent join or opponent leave");
+        }
+
         void Play(Action touch)
         {
             if (background) throw new Refused("the game is in the background");
+            if (RewardBasedVideoAd.Instance.IsShowing) throw new Refused("a video ad fills the screen (back closes it)");
             touch();
         }
 

@@ -89,17 +89,16 @@ namespace Host
             return strip;
         }
 
-        // An SIS shop entry: its description (a board's is its speed), price and buy button.
-        // (A store pack's price is the store's to show, not the scene's.)
+        // An SIS shop entry: its description (a board's is its speed), price and buy button; the item
+        // fills the labels with the product on offer. (A store pack's price is the store's to show, not the scene's.)
         static IAPItem BuyButton(Transform parent, string productId, bool virtualPrice = true)
         {
-            IAPObject product = IAPManager.GetIAPObject(productId);
-            Ui.Text(parent, productId.StartsWith("BOARD_") ? "speed" : "description", product.description);
-            var price = new List<string>();
-            foreach (IAPCurrency currency in product.virtualPrice) price.Add(currency.amount + " " + currency.name);
-            if (virtualPrice) Ui.Text(parent, "price", string.Join(", ", price));
+            Text description = Ui.Text(parent, productId.StartsWith("BOARD_") ? "speed" : "description");
+            Text price = virtualPrice ? Ui.Text(parent, "price") : null;
             IAPItem item = Ui.Add<IAPItem>(parent, "Purchase:" + productId);
             item.productId = productId;
+            item.description = description;
+            item.price = price;
             item.gameObject.AddComponent<Button>().onClick.AddPersistentListener(item.Purchase);
             return item;
         }

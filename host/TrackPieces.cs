@@ -271,6 +271,9 @@ namespace Host
         public static readonly Kind WideFence = K("WideFence", "Untagged", 6f, 1.1f, 0.4f, GameOverType.WallFlat);
         public static readonly Kind Arch = K("Arch", "Untagged", 1.8f, 1.5f, 0.6f, GameOverType.WallFlat, true, 1.1f);
         public static readonly Kind WideArch = K("WideArch", "Untagged", 6f, 1.5f, 0.6f, GameOverType.WallFlat, true, 1.1f);
+        // A footbridge over a lane, long enough that a rider ducking under it can rise into it from
+        // below (jumping or getting up there).
+        public static readonly Kind Bridge = K("Bridge", "Untagged", 1.8f, 1.5f, 4f, GameOverType.WallFlat, true, 1.1f);
         public static readonly Kind Pole = K("Pole", "Untagged", 1.2f, 4f, 0.5f, GameOverType.WallRound);
         // A low box: hitting it only makes the rider stumble, then step onto it.
         public static readonly Kind ElectricBox = K("ElectricBox", "ElectricBox", 1.2f, 0.45f, 1.2f, GameOverType.WallFlat, false);
@@ -308,7 +311,7 @@ namespace Host
                 .Coins(CoinPoolType.Jump, C, -16f).Coins(CoinPoolType.Medium, R, -25f).Coins(CoinPoolType.Jump, L, 9f)
                 .Respawn(R, -42f, 0f).Finish(),
             () => Piece.Platform("Arches", Low).Ground()
-                .Add(Kind.Arch, C, -5f).Add(Kind.Arch, R, 20f).Add(Kind.Fence, L, 25f)
+                .Add(Kind.Arch, C, -5f).Add(Kind.Arch, R, 20f).Add(Kind.Fence, L, 25f).Add(Kind.Bridge, L, -10f)
                 .Coins(CoinPoolType.XShort, C, -8f).Coins(CoinPoolType.Small, R, 14f).Coins(CoinPoolType.Medium, L, -30f)
                 .Respawn(L, -42f, 0f).Finish(),
             () => Piece.Platform("Cars", Medium).Ground()

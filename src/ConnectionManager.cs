@@ -130,7 +130,7 @@ public class ConnectionManager : MonoBehaviour
             // this.
             if(!PlayerPrefsX.GetBool("prefs_gameServiceSync"))
             {
-                if(isSwitch)
+                if(_resp.BaseData.GetString("userId") != PlayerPrefs.GetString("prefs_UserId"))
                 {
                     AchievementManager.instance.ResetAchievementsLocally();
                     StatisticManager.instance.ResetStatisticsLocally();

@@ -30,7 +30,7 @@ public class NotificationDisplayer : MonoBehaviour
             // badge, 1 to 9 shows the number, and 12 shows "9+".
             set
             {
-                Text text = guiObject.GetComponentInChildren<Text>();
+                Text text = guiObject.GetComponentInChildren<Text>(true);
                 if (!text)
                 {
                     Debug.LogError("Gui notification object has no text component in children");

@@ -2,8 +2,8 @@
 // short code wait together for a short window; then the ones still online are put into matches of up to
 // MaxPlayers (closest skills together; one waiting player makes a match alone), each match gets a real-time
 // session (GameSparks.RT.RTSession) and every player its MatchFoundMessage; a player whose device went offline
-// while waiting gets MatchNotFoundMessage. A seeker is anyone who waits: the game's own device (GSServer) or,
-// later, a stand-in opponent device.
+// while waiting gets MatchNotFoundMessage. A seeker is anyone who waits: the game's own device (GSServer) or
+// the stand-in opponent's device (Opponent.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,6 +37,12 @@ namespace GameSparks.Core
             if (windows.ContainsKey(seeker.ShortCode)) return;
             windows[seeker.ShortCode] = Guid.NewGuid().ToString("N");
             Engine.Post(() => Form(seeker.ShortCode), WindowSeconds);
+        }
+
+        /// <summary>The seekers waiting for a match of this short code now.</summary>
+        internal static List<MatchSeeker> Waiting(string shortCode)
+        {
+            return waiting.Where(w => w.ShortCode == shortCode).ToList();
         }
 
         /// <summary>The window the player waits in, as pending match details; null when the player is not waiting.</summary>

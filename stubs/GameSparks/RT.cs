@@ -17,7 +17,7 @@
 //  - SyncedClock(111) from a peer -> once every connected peer has sent it, the server sends SyncedClock(111) to all
 //    peers (everyone has synced its clock).
 //  - A peer that disconnects is reported to the others (onPlayerDisconnect) and no longer waited for.
-// Seam for a stand-in opponent device (issue 9; not implemented): subclass RTPeer, wait for a match with
+// Seam for a stand-in opponent device (Opponent.cs): subclass RTPeer, wait for a match with
 // Matchmaker.Enter(new MatchSeeker{...}), RTSession.Find(accessToken).Join(accessToken, peer), answer MatchReady /
 // MatchStart / SyncClock / SyncedClock through session.SendFromPeer like a game would, and session.Leave(peerId) on a command.
 using System;

@@ -1949,7 +1949,12 @@ namespace InfiniteRunner.Player
                     }
                 }
             }
-            else if(gameManager.gameState == GameState.Active)
+            else if(gameManager.gameState != GameState.Active)
+            {
+                // Resumed during the countdown: the ride down the start ramp, whose end starts the rider, needs the animator.
+                m_Animator.enabled = true;
+            }
+            else
             {
                 m_Animator.enabled = true;
 

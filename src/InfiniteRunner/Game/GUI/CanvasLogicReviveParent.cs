@@ -10,7 +10,7 @@ namespace InfiniteRunner.Game.GUI
     public class CanvasLogicReviveParent : CanvasLogic
     {
         /// <summary>
-        /// Holds whichever subclass instance ran Awake last.
+        /// Holds the revive panel shown last (AdsManager reports the video's result to it).
         /// </summary>
         public static CanvasLogicReviveParent instance;
 
@@ -53,6 +53,7 @@ namespace InfiniteRunner.Game.GUI
         /// </summary>
         public override void OnEnter()
         {
+            instance = this;
             //Ticket Text
             totalTicketsText.text = _Cn.BigNumberFormatted(DataManager.instance.GetTotalCoins(Currencies.skipass) + DataManager.instance.GetLevelCoins(Currencies.skipass, false), 100000, false);
 
