@@ -47,6 +47,7 @@ namespace Host
             for (int i = 0; i < places.Length; i++)
             {
                 places[i] = Ui.Add<PodiumPlayer>(stand.transform, "Place" + (i + 1));
+                Ui.Set(places[i], "caption", Ui.Fill(Ui.Add(Ui.Obj(places[i].name + " caption", podiumCanvas.transform, false), Podium + "PodiumCaption")));
                 Ui.Set(places[i], "model", Ui.Add(places[i].gameObject, Podium + "PodiumModel"));
             }
             Ui.Set(podium, "players", places);

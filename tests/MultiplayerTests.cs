@@ -147,8 +147,9 @@ public class MultiplayerTests : GameTest
             string race = Until(game, "== InGame ==", 12f);
             Assert.Matches("textScore \"[12]\"", race);
 
-            Until(game, "== Podium ==", 200f);
+            string podium = Until(game, "== Podium ==", 200f);
             Assert.Matches(@"my finalTime \d+\.\d+", game.Log.ToString());
+            Assert.Matches("completionTime \"0h \\d+m \\d+s\"", podium);
             // Finishers by time: this rider first; the opponent's, not finished, gets no place.
             var places = (Array)Get(Instance(game, "InfiniteRunner.Game.GUI.Podium.PodiumManagerUI"), "players");
             Assert.StartsWith("Joey_Shop", Get(Get(Get(places.GetValue(0), "model"), "podiumChar"), "name").ToString());

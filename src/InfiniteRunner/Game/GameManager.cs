@@ -602,7 +602,7 @@ namespace InfiniteRunner.Game
             {
                 if (orderList[i].MultiplayerFinishTime >= 0)
                 {
-                    PodiumManagerUI.instance.SetPlayer(podiumIndex, orderList[i].charManager.GetActiveCharIndex(), orderList[i].charManager.GetActiveBoardIndex());
+                    PodiumManagerUI.instance.SetPlayer(podiumIndex, orderList[i].charManager.GetActiveCharIndex(), orderList[i].charManager.GetActiveBoardIndex(), orderList[i].MultiplayerFinishTime);
                     podiumIndex++;
                 }
             }

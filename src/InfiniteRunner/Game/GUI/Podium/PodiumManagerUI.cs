@@ -27,8 +27,8 @@ namespace InfiniteRunner.Game.GUI.Podium
 		/// <summary>
 		/// place indexes players directly, starting at 0; a place outside the array throws.
 		/// </summary>
-		public void SetPlayer(int place, int modelIndex, int boardIndex) {
-			players[place].SetPlayerData("Player 1", modelIndex, boardIndex);
+		public void SetPlayer(int place, int modelIndex, int boardIndex, float finishTime) {
+			players[place].SetPlayerData("Player 1", modelIndex, boardIndex, finishTime);
 			players[place].SetState();
 		}
 		
