@@ -20,6 +20,7 @@ public class OnlineTests : GameTest
 
     static string Flat(string json) { return System.Text.RegularExpressions.Regex.Replace(json, @"\s", ""); }
 
+    // (Achievements given are ones that are never today's daily mission, which is not stored as an achievement.)
     static object Account(string id, string name, string device = null, string play = null, long coins = 0, long skipasses = 0,
         long updated = 0, long score = -1, Dictionary<string, string> stats = null, Dictionary<string, long> goods = null, params string[] achievements)
     {
@@ -37,7 +38,7 @@ public class OnlineTests : GameTest
     public void AFreshInstallGetsTheAccountOfItsDeviceBack()
     {
         ServerKnows(Account("ann", "Ann", Phone, coins: 1500, skipasses: 42, stats: new Dictionary<string, string> { ["highScore"] = "4321", ["playCount"] = "7" },
-            goods: new Dictionary<string, long> { ["CHARACTER_ANUK"] = 1, ["BONUS_MAGNET"] = 1 }, achievements: "RampToRamp"));
+            goods: new Dictionary<string, long> { ["CHARACTER_ANUK"] = 1, ["BONUS_MAGNET"] = 1 }, achievements: "RampDropToGrind"));
         using (var game = new GameSession(Save, "--device", Phone))
         {
             game.Do("wait 2");
@@ -49,7 +50,7 @@ public class OnlineTests : GameTest
             Assert.Equal(7, game.Pref("stats_PlayCount"));
             Assert.Equal(1, game.Pref("SIS_purchase_CHARACTER_ANUK"));
             Assert.Equal(1, game.Pref("SIS_purchase_BONUS_MAGNET"));
-            Assert.Equal(1, game.Pref("Ach_RampToRamp"));
+            Assert.Equal(1, game.Pref("Ach_RampDropToGrind"));
         }
     }
 
@@ -142,7 +143,7 @@ public class OnlineTests : GameTest
     public void AnotherPlayersPlayAccountIsRestoredOnlyWhenAccepted()
     {
         ServerKnows(Account("alice", "Alice", play: "alice@play", coins: 1500, skipasses: 42,
-            stats: new Dictionary<string, string> { ["highScore"] = "12345", ["totalSkiPassesCollected"] = "77" }, achievements: "RampToRamp"));
+            stats: new Dictionary<string, string> { ["highScore"] = "12345", ["totalSkiPassesCollected"] = "77" }, achievements: "RampDropToGrind"));
         using (var game = new GameSession(Save, "--device", Phone, "--play", "alice@play"))
             game.Do("quit");
         using (var game = new GameSession(Save, "--device", Phone, "--play", "alice@play"))
@@ -178,7 +179,7 @@ public class OnlineTests : GameTest
             Assert.Contains("connectText \"CONNECTED TO GOOGLE PLAY\"", screen);
             Assert.Equal("alice", game.Pref("prefs_UserId"));
             Assert.Null(game.Pref("stats_PlayCount"));
-            Assert.Equal(1, game.Pref("Ach_RampToRamp"));
+            Assert.Equal(1, game.Pref("Ach_RampDropToGrind"));
             Assert.Contains("\"deviceIds\":[\"" + Phone + "\"],\"playAccount\":\"alice@play\"", Flat(game.Store));
         }
     }
