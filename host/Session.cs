@@ -60,8 +60,7 @@ namespace Host
             Engine.PersistentDataPath = Path.Combine(GSServer.StoreFolder, Engine.DeviceId);
 
             // The project's layers, before any game code reads them (_Cn's static fields do).
-            string[] layers = { "Obstacle", "Platform", "ExtraLane", "Player", "3DGUI", "CoinMagnet", "CoinExtraMagnet" };
-            for (int i = 0; i < layers.Length; i++) Engine.DefineLayer(8 + i, layers[i]);
+            TrackKit.DefineLayers();
 
             // The build's scene list is the Level enum order.
             foreach (Level level in Enum.GetValues(typeof(Level)))

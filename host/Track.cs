@@ -9,8 +9,8 @@ using static Host.TrackKit;
 
 // Notes for the host-core side (owned by the track helper; host/Track*.cs):
 // - Layers: the track uses Obstacle, Platform, ExtraLane, Player, 3DGUI, CoinMagnet, CoinExtraMagnet,
-//   which the start defines (Session) before _Cn is first touched; the builders only fill in any that
-//   are missing, as user layers 8..14 in that order.
+//   which the start defines (Session, through TrackKit.DefineLayers) before _Cn is first touched, as
+//   user layers 8..14 in that order.
 // - AddToMainScene(gm) is called inside the MainScene builder, after the GameManager exists. It adds
 //   the root objects listed below (generator, managers, pool, characters, boards, static data, _App,
 //   _Assets). The host-core side owns the cameras (CameraController, Camera.main with its
@@ -43,7 +43,6 @@ namespace Host
         // fields at their prefabs.
         public static void AddToMainScene(GameManager gameManager)
         {
-            EnsureLayers();
             TrackPrefabs.Build();
 
             // Where the track's pieces live while the run uses them; the generator switches the
@@ -125,7 +124,6 @@ namespace Host
         // waits switched off until the generator places them.
         public static void BuildLanes(Scene scene)
         {
-            EnsureLayers();
             laneOrder.Clear();
             foreach (Func<PlatformObject> lane in TrackPieces.Lanes)
             {
@@ -141,7 +139,6 @@ namespace Host
         // The worlds scene: the scene pieces around the platforms, switched off until placed.
         public static void BuildWorlds(Scene scene)
         {
-            EnsureLayers();
             foreach (Func<SceneObject> world in TrackPieces.Worlds)
             {
                 SceneObject piece = world();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 namespace Host
@@ -9,20 +8,14 @@ namespace Host
     // too, as the inspector sets them), blank art and plain nodes with a collider.
     internal static class TrackKit
     {
-        // The project's layers (Unity's user layers start at 8). The host defines them before _Cn is
-        // first read; EnsureLayers only fills in those still missing.
-        public static readonly string[] LayerNames =
+        // The project's layers (Unity's user layers start at 8). The start defines them before _Cn is
+        // first read.
+        static readonly string[] LayerNames =
             { "Obstacle", "Platform", "ExtraLane", "Player", "3DGUI", "CoinMagnet", "CoinExtraMagnet" };
 
-        public static void EnsureLayers()
+        public static void DefineLayers()
         {
-            for (int i = 0; i < LayerNames.Length; i++)
-            {
-                if (LayerMask.NameToLayer(LayerNames[i]) < 0)
-                {
-                    Engine.DefineLayer(8 + i, LayerNames[i]);
-                }
-            }
+            for (int i = 0; i < LayerNames.Length; i++) Engine.DefineLayer(8 + i, LayerNames[i]);
         }
 
         public static int Layer(string name)
@@ -33,19 +26,7 @@ namespace Host
         }
 
         // Sets an inspector field by name, public or [SerializeField] private, on the type or a base.
-        public static void Set(object target, string field, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
+        public static void Set(object target, string field, object value) { Ui.Set(target, field, value); }
 
         static readonly Dictionary<string, Material> s_Materials = new Dictionary<string, Material>();
 

@@ -33,7 +33,6 @@ namespace GameSparks.Core
     {
         readonly IDictionary<string, object> data;
 
-        internal GSData() : this(new Dictionary<string, object>()) { }
         internal GSData(IDictionary<string, object> data) { this.data = data ?? new Dictionary<string, object>(); }
 
         public IDictionary<string, object> BaseData { get { return data; } }

@@ -262,23 +262,17 @@ namespace GameSparks.Core
             {
                 if (catalogue != null) return catalogue;
                 catalogue = new Dictionary<string, Good>();
-                string path = Path.Combine(AppContext.BaseDirectory, "Resources", "sis_products.json");
-                if (!File.Exists(path)) return catalogue;
-                using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path)))
-                    foreach (JsonElement p in doc.RootElement.GetProperty("products").EnumerateArray())
+                // The product list as SIS (stubs/SIS/IAPManager.cs) reads it.
+                foreach (SIS.IAPObject p in SIS.IAPManager.Products.Values)
+                {
+                    var g = new Good { ShortCode = p.id, Name = p.title, Description = p.description };
+                    foreach (SIS.IAPCurrency c in p.virtualPrice)
                     {
-                        var g = new Good { ShortCode = p.GetProperty("id").GetString() };
-                        JsonElement e;
-                        if (p.TryGetProperty("title", out e)) g.Name = e.GetString();
-                        if (p.TryGetProperty("description", out e)) g.Description = e.GetString();
-                        if (p.TryGetProperty("virtualPrice", out e))
-                            foreach (JsonElement c in e.EnumerateArray())
-                            {
-                                int i = Array.IndexOf(new[] { "coins", "skipass" }, c.GetProperty("name").GetString());
-                                if (i >= 0) g.Cost[i] = c.GetProperty("amount").GetInt64();
-                            }
-                        catalogue[g.ShortCode] = g;
+                        int i = Array.IndexOf(new[] { "coins", "skipass" }, c.name);
+                        if (i >= 0) g.Cost[i] = c.amount;
                     }
+                    catalogue[g.ShortCode] = g;
+                }
                 return catalogue;
             }
         }
@@ -429,14 +423,9 @@ namespace GameSparks.Core
             return r;
         }
 
-        static string Text(Dictionary<string, object> rq, string key) { return rq.TryGetValue(key, out object v) ? v as string : null; }
+        static string Text(Dictionary<string, object> rq, string key) { return new GSData(rq).GetString(key); }
         static bool Flag(Dictionary<string, object> rq, string key) { return rq.TryGetValue(key, out object v) && v is bool b && b; }
-        static long? Number(Dictionary<string, object> rq, string key)
-        {
-            object v;
-            if (!rq.TryGetValue(key, out v)) return null;
-            return v is long l ? l : v is double d ? (long?)d : null;
-        }
+        static long? Number(Dictionary<string, object> rq, string key) { return new GSData(rq).GetLong(key); }
 
         static string Hash(string user, string password)
         {

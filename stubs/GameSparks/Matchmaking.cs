@@ -48,7 +48,7 @@ namespace GameSparks.Core
         /// <summary>The window the player waits in, as pending match details; null when the player is not waiting.</summary>
         internal static Dictionary<string, object> Pending(string shortCode, string playerId)
         {
-            List<MatchSeeker> group = waiting.Where(w => w.ShortCode == shortCode).ToList();
+            List<MatchSeeker> group = Waiting(shortCode);
             if (!group.Any(w => w.PlayerId == playerId)) return null;
             return new Dictionary<string, object> {
                 { "id", windows[shortCode] }, { "matchShortCode", shortCode },
@@ -58,7 +58,7 @@ namespace GameSparks.Core
         static void Form(string shortCode)
         {
             windows.Remove(shortCode);
-            List<MatchSeeker> group = waiting.Where(w => w.ShortCode == shortCode).ToList();
+            List<MatchSeeker> group = Waiting(shortCode);
             waiting.RemoveAll(group.Contains);
             foreach (MatchSeeker lost in group.Where(w => !w.Online()))
                 lost.NotFound(new GSData(new Dictionary<string, object> { { "matchShortCode", shortCode } }));

@@ -53,7 +53,6 @@ namespace GameSparks.RT
         public RTData SetInt(uint index, int value) { return Put(index, value); }
         public RTData SetLong(uint index, long value) { return Put(index, value); }
         public RTData SetFloat(uint index, float value) { return Put(index, value); }
-        internal RTData SetString(uint index, string value) { return Put(index, value); }
         public RTData SetRTVector(uint index, RTVector value) { return Put(index, value); }
 
         public int? GetInt(uint index) { object v = Value(index); return v is int i ? i : v is long l ? (int?)l : null; }
@@ -280,7 +279,7 @@ public class GameSparksRTUnity : MonoBehaviour
     public int SendData(int opCode, GameSparks.RT.GameSparksRT.DeliveryIntent intent, GameSparks.RT.RTData data, int[] targetPlayers)
     {
         if (session == null || !GSServer.Reachable) return 0;
-        return session.SendFromPeer(PeerId.Value, opCode, data == null ? null : data.Copy(), null, targetPlayers);
+        return session.SendFromPeer(PeerId.Value, opCode, data, null, targetPlayers);
     }
 
     public int SendBytes(int opCode, GameSparks.RT.GameSparksRT.DeliveryIntent intent, ArraySegment<byte> data, int[] targetPlayers)

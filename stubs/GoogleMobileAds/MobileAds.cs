@@ -3,11 +3,9 @@ namespace GoogleMobileAds.Api
 {
     public static class MobileAds
     {
-        public static string AppId { get; private set; }
-
+        // Nothing to start: the ad service stand-in needs no set-up.
         public static void Initialize(string appId)
         {
-            AppId = appId;
         }
     }
 }

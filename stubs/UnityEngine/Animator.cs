@@ -63,7 +63,6 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) { m_Floats[StringToHash(name)] = value; }
-        public float GetFloat(string name) { float v; return m_Floats.TryGetValue(StringToHash(name), out v) ? v : 0f; }
         public void SetInteger(string name, int value) { m_Ints[StringToHash(name)] = value; }
         public int GetInteger(string name) { int v; return m_Ints.TryGetValue(StringToHash(name), out v) ? v : 0; }
         public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }

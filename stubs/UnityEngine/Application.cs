@@ -5,9 +5,9 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Application
     {
@@ -16,7 +16,6 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static string version { get { return Engine.Version; } }
         public static NetworkReachability internetReachability { get { return Engine.Reachability; } }
-        public static string persistentDataPath { get { return Engine.PersistentDataPath; } }
         // -1 until set, as in Unity (the phone then runs at its default 30 fps).
         public static int targetFrameRate { get; set; } = -1;
         public static void OpenURL(string url) { Engine.OpenURL(url); }

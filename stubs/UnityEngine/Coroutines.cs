@@ -134,7 +134,7 @@ namespace UnityEngine
                 if (Time.time < t.at || !s_Timers.Contains(t)) continue;
                 s_Timers.Remove(t);
                 if (t.owner.m_Destroyed) continue;
-                MethodInfo m = FindMethod(t.owner.GetType(), t.method);
+                MethodInfo m = Messages.Find(t.owner.GetType(), t.method);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + t.owner.GetType().Name + "." + t.method + " couldn't be called.");
                 else t.owner.Send(m);
             }
@@ -175,16 +175,6 @@ namespace UnityEngine
         public static void CancelInvoke(MonoBehaviour owner, string method)
         {
             s_Timers.RemoveAll(t => t.owner == (object)owner && (method == null || t.method == method));
-        }
-
-        static MethodInfo FindMethod(Type t, string name)
-        {
-            for (; t != null; t = t.BaseType)
-            {
-                MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (m != null) return m;
-            }
-            return null;
         }
     }
 }

@@ -10,7 +10,7 @@
 //             Engine.Post(Action)           run once at the start of the next frame.
 //             Engine.Post(Action, float realSeconds)  run once at the start of the first frame that much unscaled time later.
 //             event Engine.FrameStarted     raised at the start of every frame (after posted actions).
-//   Settings  Engine.PersistentDataPath (Application.persistentDataPath; PlayerPrefs live there),
+//   Settings  Engine.PersistentDataPath (PlayerPrefs live there),
 //             Engine.Version, Engine.DeviceId (SystemInfo.deviceUniqueIdentifier), Engine.DeviceModel,
 //             Engine.OperatingSystem, Engine.Reachability (Application.internetReachability),
 //             Engine.OpenURL (Application.OpenURL; default prints "OpenURL: <url>" through Engine.Print),
@@ -28,7 +28,6 @@
 //             Tags are free strings (default "Untagged"); Camera.main is the first enabled camera tagged "MainCamera".
 //   Input     Engine.Touch(int fingerId, TouchPhase phase, Vector2 position): queued, one change per finger per
 //             frame (Began, Moved..., Ended); the mouse follows the first touch as on a phone.
-//             Engine.PressButton(string name): Input.GetButtonDown(name) is true for the next frame.
 //   UI        a tap on a button is what Unity's Button does: if (b.IsActive() && b.IsInteractable()) b.onClick.Invoke()
 //             (IsInteractable counts CanvasGroups above it); a toggle tap is toggle.isOn = !toggle.isOn.
 //             EventSystem.current is the enabled EventSystem of the live world (the scene must hold one).
@@ -166,7 +165,6 @@ namespace UnityEngine
         public static void DefineLayer(int layer, string name) { LayerMask.s_Names[layer] = name; }
 
         public static void Touch(int fingerId, TouchPhase phase, Vector2 position) { Input.Queue(fingerId, phase, position); }
-        public static void PressButton(string name) { Input.QueueButton(name); }
 
         public static void ApplicationPause(bool paused)
         {

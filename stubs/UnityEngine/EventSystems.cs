@@ -1,5 +1,5 @@
 // Stand-in for part of the Unity engine: UnityEngine.EventSystems (UIBehaviour, the base of the UI
-// widgets, and EventSystem with its current selection).
+// widgets, and EventSystem; nothing reads a selection here, so SetSelectedGameObject keeps none).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -12,7 +12,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         static readonly List<EventSystem> s_All = new List<EventSystem>();
-        GameObject m_Selected;
 
         protected EventSystem() { s_All.Add(this); }
 
@@ -26,7 +25,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject currentSelectedGameObject { get { return m_Selected; } }
-        public void SetSelectedGameObject(GameObject selected) { m_Selected = selected; }
+        public void SetSelectedGameObject(GameObject selected) { }
     }
 }

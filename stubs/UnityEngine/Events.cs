@@ -39,7 +39,6 @@ namespace UnityEngine.Events
     {
         public void AddPersistentListener(UnityAction<T0> call) { m_Persistent.Add(call); }
         public void AddListener(UnityAction<T0> call) { m_Listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
         public void Invoke(T0 arg0)
         {
             foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0);

@@ -13,20 +13,14 @@ namespace UnityEngine
         internal SceneData m_Scene;   // only meaningful on a root: a child is in its root's scene
         string m_Tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name) : this(name, true)
         {
-            this.name = name;
-            m_Transform = (Transform)Component.Create(typeof(Transform), this);
-            m_Components.Add(m_Transform);
             m_Scene = SceneManagement.SceneManager.SceneForNewObject();
             m_Scene.roots.Add(this);
-            foreach (Type t in components) AddComponent(t);
             Lifecycle.Activate(this);
         }
 
-        // Used by Instantiate: a bare object with a Transform, in no scene until the clone is placed.
+        // A bare object with a Transform, in no scene (Instantiate places its clones itself).
         internal GameObject(string name, bool bare)
         {
             this.name = name;
@@ -91,8 +85,7 @@ namespace UnityEngine
         {
             // RequireComponent: the required components come first, as Unity adds them.
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (r != null && !r.IsAbstract && GetComponent(r) == null) AddComponent(r);
+                if (!req.m_Type.IsAbstract && GetComponent(req.m_Type) == null) AddComponent(req.m_Type);
 
             if (type == typeof(RectTransform) || type == typeof(Transform))
             {
@@ -101,7 +94,7 @@ namespace UnityEngine
             }
             Component c = Component.Create(type, this);
             m_Components.Add(c);
-            Lifecycle.ComponentAdded(c);
+            Lifecycle.Activate(this);
             return c;
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for part of the Unity engine: Input (touches, the mouse Unity simulates from the first touch,
-// named buttons, anyKey). The host feeds it through Engine.Touch / Engine.PressButton; each frame takes
-// one queued change per finger, so a whole gesture can be queued at once.
+// named buttons, anyKey). The host feeds it through Engine.Touch; each frame takes one queued change per
+// finger, so a whole gesture can be queued at once. A phone has no keys: no named button is ever down.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -18,8 +18,6 @@ namespace UnityEngine
     {
         static readonly List<Touch> s_Touches = new List<Touch>();
         static readonly Dictionary<int, Queue<Touch>> s_Queued = new Dictionary<int, Queue<Touch>>();
-        static readonly List<string> s_QueuedButtons = new List<string>();
-        static readonly HashSet<string> s_ButtonsDown = new HashSet<string>();
         static bool s_MouseDown, s_MouseHeld, s_MouseUp;
         static Vector3 s_MousePosition;
 
@@ -29,8 +27,6 @@ namespace UnityEngine
             if (!s_Queued.TryGetValue(fingerId, out q)) s_Queued[fingerId] = q = new Queue<Touch>();
             q.Enqueue(new Touch { fingerId = fingerId, phase = phase, position = position });
         }
-
-        internal static void QueueButton(string name) { s_QueuedButtons.Add(name); }
 
         // Start of a frame: ended touches leave, untouched ones become Stationary, one queued change per finger applies.
         internal static void Latch()
@@ -47,13 +43,9 @@ namespace UnityEngine
                 if (kv.Value.Count == 0) continue;
                 Touch next = kv.Value.Dequeue();
                 int i = s_Touches.FindIndex(t => t.fingerId == kv.Key);
-                if (i < 0) { if (next.phase != TouchPhase.Began) next.phase = TouchPhase.Began; s_Touches.Add(next); }
+                if (i < 0) { next.phase = TouchPhase.Began; s_Touches.Add(next); }
                 else s_Touches[i] = next;
             }
-
-            s_ButtonsDown.Clear();
-            foreach (string b in s_QueuedButtons) s_ButtonsDown.Add(b);
-            s_QueuedButtons.Clear();
 
             bool wasHeld = s_MouseHeld;
             s_MouseHeld = s_Touches.Count > 0 && s_Touches[0].phase != TouchPhase.Ended && s_Touches[0].phase != TouchPhase.Canceled;
@@ -71,7 +63,7 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_MouseUp; }
         public static Vector3 mousePosition { get { return s_MousePosition; } }
 
-        public static bool GetButtonDown(string buttonName) { return s_ButtonsDown.Contains(buttonName); }
-        public static bool anyKey { get { return s_MouseHeld || s_ButtonsDown.Count > 0; } }
+        public static bool GetButtonDown(string buttonName) { return false; }
+        public static bool anyKey { get { return s_MouseHeld; } }
     }
 }

@@ -31,8 +31,6 @@ namespace UnityEngine
             ActivateTree(go);
         }
 
-        public static void ComponentAdded(Component c) { Activate(c.m_GameObject); }
-
         static void ActivateTree(GameObject go)
         {
             foreach (Component c in go.m_Components.ToArray())
@@ -55,7 +53,7 @@ namespace UnityEngine
         {
             foreach (Component c in go.m_Components.ToArray())
             {
-                if (c.m_Running) { c.m_Running = false; c.OnDisableInternal(); }
+                Disable(c);
                 MonoBehaviour mb = c as MonoBehaviour;
                 if (mb != null) mb.OnDeactivated();
             }
@@ -63,10 +61,12 @@ namespace UnityEngine
                 if (child.m_GameObject.m_Active) Deactivate(child.m_GameObject);
         }
 
-        public static void Disable(Behaviour b)
+        // OnDisable, if OnEnable ran and OnDisable has not since.
+        public static void Disable(Component c)
         {
-            b.m_Running = false;
-            b.OnDisableInternal();
+            if (!c.m_Running) return;
+            c.m_Running = false;
+            c.OnDisableInternal();
         }
     }
 }

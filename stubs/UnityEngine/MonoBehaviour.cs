@@ -56,11 +56,9 @@ namespace UnityEngine
         }
         public void StopCoroutine(IEnumerator routine) { Scheduler.Stop(this, routine); }
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_Owner == this) Scheduler.Stop(routine); }
-        public void StopAllCoroutines() { Scheduler.StopAll(this); }
 
         // Runs the method (any visibility, no parameters) after that much scaled time.
         public void Invoke(string methodName, float time) { Scheduler.Invoke(this, methodName, time); }
-        public void CancelInvoke() { Scheduler.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
 
         public static void print(object message) { Debug.Log(message); }

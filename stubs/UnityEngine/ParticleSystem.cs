@@ -1,9 +1,9 @@
 // Stand-in for part of the Unity engine: ParticleSystem with the Unity 5.x/2017-era API the game uses
 // (loop, emission.enabled/rate, SetBursts with Burst min/max counts, velocity and force over lifetime,
-// MinMaxCurve constants). No particles: the system only keeps its settings and play/pause state.
+// MinMaxCurve constants). No particles: the system only keeps its settings; Play and Pause change nothing seen.
 namespace UnityEngine
 {
-    public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
+    public enum ParticleSystemCurveMode { Constant = 0, TwoConstants = 3 }
 
     public sealed class ParticleSystem : Component
     {
@@ -12,14 +12,12 @@ namespace UnityEngine
         [SerializeField] MinMaxCurve m_Rate = new MinMaxCurve(10f);
         [SerializeField] Burst[] m_Bursts = new Burst[0];
         [SerializeField] MinMaxCurve m_VelocityX, m_VelocityZ, m_ForceX, m_ForceY, m_ForceZ;
-        bool m_Playing = true;   // playOnAwake, as Unity's default; Pause stops emission until Play
 
         ParticleSystem() { }
 
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public bool isPlaying { get { return m_Playing; } }
-        public void Play() { m_Playing = true; }
-        public void Pause() { m_Playing = false; }
+        public void Play() { }
+        public void Pause() { }
 
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public VelocityOverLifetimeModule velocityOverLifetime { get { return new VelocityOverLifetimeModule(this); } }
@@ -32,8 +30,6 @@ namespace UnityEngine
             public float constantMin { get; set; }
             public float constantMax { get; set; }
             public MinMaxCurve(float constant) : this() { mode = ParticleSystemCurveMode.Constant; constantMax = constant; }
-            public MinMaxCurve(float min, float max) : this() { mode = ParticleSystemCurveMode.TwoConstants; constantMin = min; constantMax = max; }
-            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
 
         public struct Burst
@@ -42,7 +38,6 @@ namespace UnityEngine
             public short minCount { get; set; }
             public short maxCount { get; set; }
             public Burst(float time, short count) : this() { this.time = time; minCount = maxCount = count; }
-            public Burst(float time, short minCount, short maxCount) : this() { this.time = time; this.minCount = minCount; this.maxCount = maxCount; }
         }
 
         // Modules are views onto their system, as in Unity: setting a property changes the system.

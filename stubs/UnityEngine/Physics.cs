@@ -7,12 +7,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-    }
+    public enum RigidbodyConstraints { FreezePosition = 14, FreezeRotation = 112 }
 
     public sealed class Rigidbody : Component
     {
@@ -30,10 +25,7 @@ namespace UnityEngine
         internal static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI",
             null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
             null, null, null, null, null, null, null, null };
-        public int value;
         public static int NameToLayer(string layerName) { return Array.IndexOf(s_Names, layerName); }
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
     }
 
     public struct RaycastHit
@@ -151,7 +143,6 @@ namespace UnityEngine
         public Vector3 center { get { return m_Center; } set { m_Center = value; m_ShapeDirty = true; } }
         public float radius { get { return m_Radius; } set { m_Radius = value; m_ShapeDirty = true; } }
         public float height { get { return m_Height; } set { m_Height = value; m_ShapeDirty = true; } }
-        public int direction { get { return m_Direction; } set { m_Direction = value; m_ShapeDirty = true; } }
 
         internal override Shape BuildShape()
         {
@@ -172,24 +163,14 @@ namespace UnityEngine
     }
 
     // Placeholder meshes have no triangles: a mesh collider is the box of its mesh's bounds
-    // (sharedMesh, or the MeshFilter's mesh as Unity picks when the collider is added).
+    // (the MeshFilter's mesh, as Unity picks when the collider is added).
     public sealed class MeshCollider : Collider
     {
-        [SerializeField] Mesh m_Mesh;
         MeshCollider() { }
-        public Mesh sharedMesh
-        {
-            get
-            {
-                if (m_Mesh != null) return m_Mesh;
-                MeshFilter mf = GetComponent<MeshFilter>();
-                return mf != null ? mf.sharedMesh : null;
-            }
-            set { m_Mesh = value; }
-        }
         internal override Shape BuildShape()
         {
-            Mesh m = sharedMesh;
+            MeshFilter mf = GetComponent<MeshFilter>();
+            Mesh m = mf != null ? mf.sharedMesh : null;
             return m == null ? null : Box(transform, m.bounds.center, m.bounds.size);
         }
     }

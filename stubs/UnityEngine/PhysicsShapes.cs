@@ -25,20 +25,8 @@ namespace UnityEngine
             return (lo + hi) * 0.5f;
         }
 
-        // Distance to a convex shape along a segment is convex in the segment parameter.
-        public virtual float SegmentDistance(Vector3 s0, Vector3 s1, out Vector3 closest)
-        {
-            Vector3 c;
-            float lo = 0f, hi = 1f;
-            float best = (s1 - s0).sqrMagnitude < 1e-12f ? 0f : ArgMin(x => PointDistance(s0 + (s1 - s0) * x, out c), ref lo, ref hi, 1e-5f);
-            float dist = PointDistance(s0 + (s1 - s0) * best, out closest);
-            Vector3 e;
-            float d0 = PointDistance(s0, out e);
-            if (d0 < dist) { dist = d0; closest = e; }
-            float d1 = PointDistance(s1, out e);
-            if (d1 < dist) { dist = d1; closest = e; }
-            return dist;
-        }
+        // The least distance from a segment to the shape, and the shape's point nearest it.
+        public abstract float SegmentDistance(Vector3 s0, Vector3 s1, out Vector3 closest);
 
         // Sphere tracing: march by the distance to the shape. A ray starting inside does not hit, as in Unity.
         public virtual bool Ray(Vector3 o, Vector3 d, float maxDistance, out float t, out Vector3 point)
@@ -108,6 +96,7 @@ namespace UnityEngine
             return (p - closest).magnitude;
         }
 
+        // Distance to a convex shape along a segment is convex in the segment parameter.
         public override float SegmentDistance(Vector3 s0, Vector3 s1, out Vector3 closest)
         {
             Vector3 a = Local(s0), b = Local(s1), ab = b - a;

@@ -1,5 +1,5 @@
-// Stand-in for part of the Unity engine: PlayerPrefs, kept in a JSON file under
-// Application.persistentDataPath. Read on first use; written by Save() and when the app is paused or quits.
+// Stand-in for part of the Unity engine: PlayerPrefs, kept in a JSON file under the persistent data path
+// (Engine.PersistentDataPath). Read on first use; written by Save() and when the app is paused or quits.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;

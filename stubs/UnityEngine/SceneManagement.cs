@@ -9,8 +9,6 @@ namespace UnityEngine
     // A loaded scene, the prefab/asset pseudo-scene, or the DontDestroyOnLoad scene.
     internal sealed class SceneData
     {
-        static int s_NextHandle;
-        public readonly int handle = ++s_NextHandle;
         public string name;
         public int buildIndex = -1;
         public bool isAsset;
@@ -32,7 +30,6 @@ namespace UnityEngine.SceneManagement
         internal readonly SceneData m_Data;
         internal Scene(SceneData data) { m_Data = data; }
 
-        public string name { get { return m_Data != null ? m_Data.name : null; } }
         public bool IsValid() { return m_Data != null && !m_Data.isAsset; }
 
         public GameObject[] GetRootGameObjects()
@@ -40,11 +37,6 @@ namespace UnityEngine.SceneManagement
             if (m_Data == null || m_Data.isAsset) return new GameObject[0];
             return m_Data.roots.FindAll(g => !g.m_Destroyed).ToArray();
         }
-
-        public static bool operator ==(Scene a, Scene b) { return a.m_Data == b.m_Data; }
-        public static bool operator !=(Scene a, Scene b) { return a.m_Data != b.m_Data; }
-        public override bool Equals(object o) { return o is Scene && this == (Scene)o; }
-        public override int GetHashCode() { return m_Data != null ? m_Data.handle : 0; }
     }
 
     public static class SceneManager

@@ -9,9 +9,7 @@ namespace UnityEngine
 {
     public struct UIVertex
     {
-        public Vector3 position;
         public Color32 color;
-        public Vector2 uv0;
     }
 }
 
