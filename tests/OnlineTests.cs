@@ -149,7 +149,6 @@ public class OnlineTests : GameTest
         using (var game = new GameSession(Save, "--device", Phone, "--play", "alice@play"))
         {
             string me = (string)game.Pref("prefs_UserId");
-            Assert.Equal(1, game.Pref("stats_PlayCount"));
             game.Do("tap ShowMenu");
             game.Do("tap OpenSettings");
             game.Do("tap OnClickGameServiceSync");

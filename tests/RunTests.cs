@@ -539,6 +539,12 @@ public class RunTests : GameTest
             string home = Play(game, "tap BackFromGameOver", "wait 0.5");
             Assert.Contains("Scores: Highscore \"" + score + "\" | LastScore \"" + lower + "\"", home);
             Assert.Contains("Coins \"" + Number(second, "gameOverTotalCoinsText") + "\"", home);
+
+            // Quit in the menu: three runs stay three plays, and the time played grows once by this launch's time.
+            game.Do("quit");
+            Assert.Equal(3, game.Pref("stats_PlayCount"));
+            Assert.Equal(Number(second, "gameOverTotalCoinsText"), game.Pref("stats_CoinsCollected"));
+            Assert.Equal(game.Type("UnityEngine.Time").GetProperty("time").GetValue(null), game.Pref("stats_TimePlayed"));
         }
     }
 }

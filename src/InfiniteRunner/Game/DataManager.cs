@@ -431,8 +431,6 @@ namespace InfiniteRunner.Game {
       statisticManager.stats_TotalTravelled += (long) GetDistance();
       var charname = Characters.instance.SelectedCharacter;
       statisticManager.IncrementCharacterStats(charname);
-      // Time.time is seconds since launch, not since the run began.
-      statisticManager.stats_TimePlayed += Time.time;
       if (GetScore() > 0) {
         if (GetScore() > statisticManager.stats_HighScore) {
           statisticManager.stats_HighScore = (long) GetScore();
@@ -501,7 +499,6 @@ namespace InfiniteRunner.Game {
     private void OnApplicationQuit() {
       Debug.Log("OnApplicationQuit");
       statisticManager.stats_TimePlayed += Time.time;
-      UpdatePlayerPrefs();
       PlayerPrefs.Save();
     }
 
