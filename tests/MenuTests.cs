@@ -101,6 +101,9 @@ public class MenuTests : GameTest
             Assert.Contains("[ShowMenu \"1\"]", game.Do("screen"));
             Assert.Equal(0, game.Pref("prefs_IsTodaysMissionComplete"));
             Assert.Equal(today.Day, game.Pref("prefs_LastDayPlayed"));
+            game.Do("tap ShowMenu");
+            game.Do("tap ShowDailyMission");
+            Assert.Contains("dailyMissionIncomplete \"not done yet\"", Menu.Line(game.Do("screen"), "DailyMission"));
         }
     }
 
@@ -193,10 +196,11 @@ public class MenuTests : GameTest
     [Fact]
     public void ShareNeedsTheNetworkAndMoreAppsOpensTheStore()
     {
+        Menu.SavePrefs(Save, ("stats_HighScore", "1234"));
         using (var game = new GameSession(Save))
         {
             game.Do("tap ShowMenu");
-            Assert.Equal("Share: score 0 with Joey\n", game.Do("tap ShareHighscore").Replace("\r", ""));
+            Assert.Equal("Share: score 1234 with Joey\n", game.Do("tap ShareHighscore").Replace("\r", ""));
             Assert.Equal("OpenURL: https://play.google.com/store/apps/dev?id=DEVELOPER_ID\n", game.Do("tap MoreApps").Replace("\r", ""));
             game.Do("offline");
             Assert.Equal("", game.Do("tap ShareHighscore"));

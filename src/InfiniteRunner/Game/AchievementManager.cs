@@ -140,6 +140,7 @@ namespace InfiniteRunner.Game
 				if(dataManager.IsNewDay())
 				{
 					prefs_IsTodaysMissionComplete = false;
+					CanvasLogicMainMenu.instance.OnEnter();
 					todaysMission = GetDailyMission();
 					prefs_TodaysMission = (int)todaysMission.GetEnumTitle();
 					// The daily mission pays double the reward listed in the JSON.

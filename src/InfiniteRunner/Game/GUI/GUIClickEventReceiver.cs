@@ -209,7 +209,7 @@ namespace InfiniteRunner.Game.GUI
                     if (_Cn.IsConnectedToInternet(true))
                     {
                         // The score is passed as int.
-                        NativeShare.ShareDefault((int)DataManager.instance.GetScore(), Characters.instance.SelectedCharacter.ToString());
+                        NativeShare.ShareDefault((int)StatisticManager.instance.stats_HighScore, Characters.instance.SelectedCharacter.ToString());
                     }
                     break;
 
