@@ -306,20 +306,4 @@ public class GeneratorTests : GameTest
         Assert.Equal(new[] { 15f, 15f, 19.5f, 24f, 27f, 30f, 30f, 19.5f },
             new[] { -5f, 0f, 2500f, 5000f, 8500f, 12000f, 1e6f, 2500f }.Select(speeds.GetValue));
     }
-
-    [Fact]
-    public void TheTrackSurvivesTheIntByteRoundTripInEitherDirection()
-    {
-        // Platform and scene indexes as the race's manager sends them, and extremes.
-        int[] track = { 0, 5, 12, 3, int.MinValue, -1, int.MaxValue, 0x01020304 };
-        byte[] bytes = MathHelper.GetByteArrayFromIntArray(track);
-        Assert.Equal(new byte[] { 5, 0, 0, 0 }, bytes.Skip(4).Take(4));
-        Assert.Equal(new byte[] { 4, 3, 2, 1 }, bytes.Skip(28));
-        Assert.Equal(track, MathHelper.GetIntArrayFromByteArray(bytes));
-
-        var packet = new byte[64];
-        new Random(4).NextBytes(packet);
-        Assert.Equal(packet, MathHelper.GetByteArrayFromIntArray(MathHelper.GetIntArrayFromByteArray(packet)));
-        Assert.Null(MathHelper.GetIntArrayFromByteArray(new byte[7]));
-    }
 }

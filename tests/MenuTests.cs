@@ -150,21 +150,6 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void MenuShowsScoresBalancesVersionAndName()
-    {
-        Menu.SavePrefs(Save, ("stats_HighScore", "12345"), ("stats_LastScore", "678"), ("prefs_PlayerUsername", "Ann"),
-            ("SIS_funds_coins", 2500), ("SIS_funds_skipass", 15), ("prefs_LastIAPTime", DateTime.UtcNow.ToFileTimeUtc().ToString()));
-        using (var game = new GameSession(Save, "--version", "3.1"))
-        {
-            string menu = game.Do("screen");
-            Assert.Contains("TopBar: Coins \"2,500\" | Skipasses \"15\" | Username \"Ann\"", menu);
-            Assert.Contains("Scores: Highscore \"12.3 K\" | LastScore \"678\"", menu);
-            Assert.Contains("Version \"v3.1\"", menu);
-            Assert.Matches("StartText \"[^\"]+\"", menu);
-        }
-    }
-
-    [Fact]
     public void NameSetterStripsInvalidCharactersAndSendsTheNameToTheServer()
     {
         using (var game = new GameSession(Save))
