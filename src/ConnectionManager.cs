@@ -134,6 +134,7 @@ public class ConnectionManager : MonoBehaviour
                 {
                     AchievementManager.instance.ResetAchievementsLocally();
                     StatisticManager.instance.ResetStatisticsLocally();
+                    PlayerPrefs.DeleteKey("prefs_LastIAPTime");
                 }
 
                 PlayerPrefsX.SetBool("prefs_gameServiceSync", true);
@@ -141,8 +142,8 @@ public class ConnectionManager : MonoBehaviour
             }
 
             GameSparksManager.Instance.API_Get_AccountDetailsRequest(OnAccountDetails);
-            // Raised without a null check, so a listener must be subscribed.
-            GameServiceAuthenticationSucceded(false);
+            if (GameServiceAuthenticationSucceded != null)
+                GameServiceAuthenticationSucceded(false);
         }
     }
 

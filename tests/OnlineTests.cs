@@ -144,12 +144,16 @@ public class OnlineTests : GameTest
     {
         ServerKnows(Account("alice", "Alice", play: "alice@play", coins: 1500, skipasses: 42,
             stats: new Dictionary<string, string> { ["highScore"] = "12345", ["totalSkiPassesCollected"] = "77" }, achievements: "RampDropToGrind"));
-        using (var game = new GameSession(Save, "--device", Phone, "--play", "alice@play"))
-            game.Do("quit");
+        // This device's own player first names itself Bob and plays a run (its progress is newer than Alice's).
+        using (var game = new GameSession(Save, "--device", Phone, "--play", "alice@play", "--seed", "1"))
+            foreach (string action in new[] { "type OnInputValueChanged Bob", "tap SetName", "tap ShowMenu", "tap OpenSettings", "tap OnTutorialChange",
+                "tap GoBackSettings", "tap StartGame", "wait 29", "quit" })
+                game.Do(action);
         using (var game = new GameSession(Save, "--device", Phone, "--play", "alice@play"))
         {
             string me = (string)game.Pref("prefs_UserId");
-            Assert.Equal(1, game.Pref("stats_PlayCount"));
+            Assert.Equal(2, game.Pref("stats_PlayCount"));
+            Assert.Contains("Username \"Bob\"", game.Do("screen"));
             game.Do("tap ShowMenu");
             game.Do("tap OpenSettings");
             game.Do("tap OnClickGameServiceSync");
@@ -181,6 +185,7 @@ public class OnlineTests : GameTest
             Assert.Null(game.Pref("stats_PlayCount"));
             Assert.Equal(1, game.Pref("Ach_RampDropToGrind"));
             Assert.Contains("\"deviceIds\":[\"" + Phone + "\"],\"playAccount\":\"alice@play\"", Flat(game.Store));
+            Assert.Contains("\"displayName\":\"Alice\"", Flat(game.Store));
         }
     }
 }
