@@ -63,7 +63,7 @@ public class OnlineTests : GameTest
         ServerKnows(Account("ann", "Ann", Phone, coins: 500, updated: yesterday));
         using (var game = new GameSession(Save, "--device", Phone))
         {
-            // Offline, the debug panel's coins are only kept here (the server's copy of the request is lost on quit).
+            // Offline, the debug panel's coins wait on the device for the server (its request is kept over the quit).
             game.Do("offline");
             game.Do("tap ShowMenu");
             game.Do("tap OpenSettings");
@@ -74,7 +74,7 @@ public class OnlineTests : GameTest
         {
             game.Do("wait 2");
             Assert.Contains("TopBar: Coins \"20.5 K\" | Skipasses \"0\" | Username \"Ann\"", game.Do("screen"));
-            Assert.Contains("\"currencies\":[500,", Flat(game.Store));
+            Assert.Contains("\"currencies\":[20500,", Flat(game.Store));
         }
         ServerKnows(Account("ann", "Player", Phone, coins: 500, updated: tomorrow));
         using (var game = new GameSession(Save, "--device", Phone))

@@ -31,7 +31,11 @@ namespace GameSparks.Core
         internal static string SessionToken { get; private set; }
         internal static bool Reachable { get { return Application.internetReachability != NetworkReachability.NotReachable; } }
 
-        static readonly List<Action> held = new List<Action>();
+        // Durable requests made while the server was out of reach, oldest first. Kept on the device as the SDK keeps
+        // them, in <Engine.PersistentDataPath>/gamesparks_queue.json, so a quit does not lose them; only this run's
+        // have a callback.
+        sealed class Held { public string Type; public Dictionary<string, object> Request; public Action<GSData> Answer; }
+        static List<Held> queue;
         static Store memory;
         static Dictionary<string, Good> catalogue;
 
@@ -40,17 +44,39 @@ namespace GameSparks.Core
         /// <summary>A request from the SDK: answered on a later frame; a durable one waits while the server is out of reach.</summary>
         internal static void Send(string type, Dictionary<string, object> request, bool durable, Action<GSData> answer)
         {
-            Action work = () => answer(new GSData(Answer(type, request)));
-            if (durable && !Reachable) held.Add(work);
-            else Engine.Post(work);
+            if (durable && !Reachable) { Queue.Add(new Held { Type = type, Request = request, Answer = answer }); SaveQueue(); }
+            else Engine.Post(() => answer(new GSData(Answer(type, request))));
         }
 
         static void SendHeld()
         {
-            if (held.Count == 0 || !Reachable || SessionPlayerId == null) return;
-            List<Action> now = new List<Action>(held);
-            held.Clear();
-            foreach (Action work in now) work();
+            if (!Reachable || SessionPlayerId == null || Queue.Count == 0) return;
+            List<Held> now = new List<Held>(Queue);
+            Queue.Clear();
+            SaveQueue();
+            foreach (Held h in now)
+            {
+                var answer = new GSData(Answer(h.Type, h.Request));
+                if (h.Answer != null) h.Answer(answer);
+            }
+        }
+
+        static string QueuePath { get { return Path.Combine(Engine.PersistentDataPath, "gamesparks_queue.json"); } }
+
+        static List<Held> Queue
+        {
+            get
+            {
+                if (queue == null) queue = !File.Exists(QueuePath) ? new List<Held>() : ((IList<object>)GSJson.From(File.ReadAllText(QueuePath)))
+                    .Cast<Dictionary<string, object>>().Select(d => new Held { Type = (string)d["type"], Request = (Dictionary<string, object>)d["request"] }).ToList();
+                return queue;
+            }
+        }
+
+        static void SaveQueue()
+        {
+            Directory.CreateDirectory(Engine.PersistentDataPath);
+            File.WriteAllText(QueuePath, GSJson.To(queue.Select(h => new Dictionary<string, object> { { "type", h.Type }, { "request", h.Request } })));
         }
 
         static Dictionary<string, object> Answer(string type, Dictionary<string, object> rq)
