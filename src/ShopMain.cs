@@ -51,11 +51,11 @@ public class ShopMain : MonoBehaviour
         InfiniteRunner.World.AmbientManager.instance.Deactivate();
         cameraController.thisCamera.gameObject.SetActive(false);
         shopCamera.gameObject.SetActive(true);
-        charDeck.gameObject.SetActive(true);
-        // Both decks open on the currently selected item.
+        // Only the deck of the open tab is turned on; both decks open on the currently selected item.
+        charDeck.gameObject.SetActive(charDeck.uiCarousel.gameObject.activeInHierarchy);
         charDeck.Activate((int)InfiniteRunner.Game.Characters.instance.SelectedCharacter);
 
-        boardsDeck.gameObject.SetActive(true);
+        boardsDeck.gameObject.SetActive(boardsDeck.uiCarousel.gameObject.activeInHierarchy);
         boardsDeck.Activate((int)InfiniteRunner.Game.Boards.instance.SelectedBoard);
 
         Interactible = true;

@@ -48,7 +48,8 @@ public class UICarousel : MonoBehaviour
 
     public void SetCurrentIndex(int index)
     {
-        // Calls made before Start has cached the transform are ignored.
+        // Looked up here too, as a strip on a hidden panel is set before its Start runs.
+        containerTransform = container.GetComponent<RectTransform>();
         if (containerTransform)
         {
             // Slides the strip left one step per item; a step of 400 at index 2 puts it at x =

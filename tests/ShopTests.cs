@@ -189,6 +189,31 @@ public class ShopTests : GameTest
             Assert.Equal(2, game.Pref("prefs_ActiveBoard"));
             Assert.Equal(1000, Menu.Get(game, "InfiniteRunner.Game.DataManager", "instance", "StartingDist"));
             Assert.Equal(2, Menu.Get(game, "InfiniteRunner.Game.DataManager", "instance", "scoreMultGame"));
+            game.Do("quit");
+        }
+        // Reopened after a restart, the boards strip stands on the equipped board, in step with its deck, which
+        // swipes on the characters tab do not turn; Equip equips the board shown.
+        using (var game = new GameSession(Save))
+        {
+            EnterShop(game);
+            game.Do("tap BackFromStore");
+            game.Do("wait 0.5");
+            EnterShop(game);
+            game.Do("swipe left");
+            game.Do("swipe left");
+            game.Do("tap Selected:BOARDS");
+            string shop = game.Do("screen");
+            Assert.Contains("  Flash: name \"Flash\"", shop);
+            Assert.Contains("  BOARDS: Equipped \"EQUIPPED\"", shop);
+            game.Do("tap Next:Boards");
+            Assert.Contains("  Freestyle: name \"Freestyle\"", game.Do("screen"));
+            Assert.Equal(3, Menu.Get(game, "ShopMain", "instance", "boardsDeck", "index"));
+            game.Do("tap Prev:Boards");
+            game.Do("tap Prev:Boards");
+            game.Do("tap Prev:Boards");
+            Assert.Contains("  Heaven: name \"Heaven\"", game.Do("screen"));
+            game.Do("tap SelectCurrentBoard");
+            Assert.Equal(0, game.Pref("prefs_ActiveBoard"));
         }
     }
 
