@@ -7,25 +7,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using static Host.TrackKit;
 
-// Notes for the host-core side (owned by the track helper; host/Track*.cs):
-// - Layers: the track uses Obstacle, Platform, ExtraLane, Player, 3DGUI, CoinMagnet, CoinExtraMagnet,
-//   which the start defines (Session, through TrackKit.DefineLayers) before _Cn is first touched, as
-//   user layers 8..14 in that order.
-// - AddToMainScene(gm) is called inside the MainScene builder, after the GameManager exists. It adds
-//   the root objects listed below (generator, managers, pool, characters, boards, static data, _App,
-//   _Assets). The host-core side owns the cameras (CameraController, Camera.main with its
-//   Snowfall_Menu / Snowfall_Ingame children), canvases, audio and the other managers.
-// - The generator loads the lanes scene named by contentLevel (A_LoadingLanes_PRD, build index 2) and
-//   then its worlds scene (A_LoadingWorlds_PRD, index 3); BuildWorlds links the fun-park world to the
-//   halfpipe lane by the order BuildLanes made the lanes in, so the lanes scene is built first.
-// - MENDED (track helper): GameManager.Start instantiated the menu model and the player container into
-//   the active scene, still LoadingScreen (the first loaded, as in Unity), which _LoadingScreen unloads at
-//   the end of loading, destroying both (a started run never moved). GameManager.Start now calls
-//   SceneManager.SetActiveScene(gameObject.scene) first (one line); the engine stand-in got
-//   SceneManager.SetActiveScene (stubs/UnityEngine/SceneManagement.cs).
-// - MENDED (track helper): PlayerController.usedPowerUps was made only by a non-menu reset, so the first
-//   run after the start (from the menu) threw at every power-up pick-up and end, and wings never
-//   absorbed a hit. The field is now also made with the controller.
 namespace Host
 {
     // The gameplay content of the build: the lanes and worlds scenes, the prefabs the scripts

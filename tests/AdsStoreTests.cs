@@ -7,7 +7,7 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Rewarded ads and the real-money store (issue 10): revive by video on the revive screens, free ski passes
+// Rewarded ads and the real-money store: revive by video on the revive screens, free ski passes
 // by video in the shop with its 4-hour cooldown, ski-pass packs and the double-ski-pass item bought with real
 // money (the store answers unpaid unless the test itself makes it pay), and restore.
 public class AdsStoreTests : GameTest

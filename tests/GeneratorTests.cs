@@ -6,7 +6,7 @@ using System.Reflection;
 using InfiniteRunner.InfiniteGenerator;
 using Xunit;
 
-// The track generator's rules (issue 4): the chain of platforms and scenes the history keeps through a
+// The track generator's rules: the chain of platforms and scenes the history keeps through a
 // ride, a revive and a replay; what the manager may draw; section choice; values by distance; the
 // multiplayer track's int/byte conversions. The live pieces are read from the session's own objects.
 public class GeneratorTests : GameTest

@@ -6,7 +6,7 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The main menu's jobs (issue 8): consent, the daily mission and its badge, the side menu with profile,
+// The main menu's jobs: consent, the daily mission and its badge, the side menu with profile,
 // achievements and missions, the read-outs, the name setter, share and more apps.
 public class MenuTests : GameTest
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Xunit;
 
-// Issue 9, multiplayer races through the GameSparks matchmaking and RT stand-ins: alone, the match runs with this
+// Multiplayer races through the GameSparks matchmaking and RT stand-ins: alone, the match runs with this
 // one rider; `opponent join` adds the stand-in for a second phone (it answers the start handshake, never rides).
 public class MultiplayerTests : GameTest
 {

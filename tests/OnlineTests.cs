@@ -4,7 +4,7 @@ using System.IO;
 using System.Text.Json;
 using Xunit;
 
-// Issue 9, the account jobs through the GameSparks and Play Games stand-ins: device sign-in with the account
+// The account jobs through the GameSparks and Play Games stand-ins: device sign-in with the account
 // restore and its save arbitration, the name setter, the leaderboard, and Connect to Google Play with the
 // account switch. The server's store is written first where the server is to know an account already.
 public class OnlineTests : GameTest

@@ -1,7 +1,7 @@
 using System;
 using Xunit;
 
-// The rules the run's jobs rest on (issue 7), computed by the game's DataManager in a started game: the
+// The rules the run's jobs rest on, computed by the game's DataManager in a started game: the
 // score multiplier's steps and the revive's cost and payment. (How a hit is classed, power-up refresh
 // and expiry and the high-score branch are played through in RunTests.)
 public class RunRulesTests : GameTest

@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The single-player run (issue 7), each job reached from the main menu as a player reaches it. The seed
+// The single-player run, each job reached from the main menu as a player reaches it. The seed
 // picks the track after the two startup platforms (from 135 m on, some 14 s after the tap on StartGame);
 // the times below are where that track brings the rider to what the job needs. Where the rider is and
 // how high the screen does not print: that is read off the rider, as the player sees it.

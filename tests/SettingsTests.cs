@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-// Settings (issue 8), opened from the side menu: its panels and links, the switches, the debug panel.
+// Settings, opened from the side menu: its panels and links, the switches, the debug panel.
 public class SettingsTests : GameTest
 {
     static string OpenSettings(GameSession game)

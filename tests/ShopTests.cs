@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
-// The shop (issue 8), opened from the main menu: browsing, buying with the game's currencies through SIS,
+// The shop, opened from the main menu: browsing, buying with the game's currencies through SIS,
 // upgrading power-ups, equipping, and exchanging coins for ski passes.
 public class ShopTests : GameTest
 {

@@ -1,6 +1,6 @@
 using Xunit;
 
-// The start (issue 6): the loading screen loads the game and signs in; the main menu shows what the game's
+// The start: the loading screen loads the game and signs in; the main menu shows what the game's
 // own code put there; quit saves, and a second start on the same save folder finds it.
 public class StartTests : GameTest
 {

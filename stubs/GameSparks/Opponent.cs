@@ -1,4 +1,4 @@
-// Stands in for a second player's phone in a multiplayer race (issue 9; not a GameSparks type), through the seam of
+// Stands in for a second player's phone in a multiplayer race (not a GameSparks type), through the seam of
 // RT.cs: on the host's `opponent join` it looks for a race with the players already looking for one (Matchmaker), joins
 // the match's real-time session as a peer (RTPeer) and answers the start handshake as the game's packet handlers read it:
 //  - MatchReady(101)                 -> OnPlayerConnect(100) {1 model, 2 board} to the server;

@@ -21,7 +21,7 @@ namespace InfiniteRunner.Game.GUI.Podium {
 			model.CreateCharacter(modelIndex, boardIndex);
 		}
 		/// <summary>
-		/// Only shows the model; SetPlayerData must run first or PodiumModel.Show logs an error.
+		/// Shows the caption and the model; SetPlayerData must run first or PodiumModel.Show logs an error.
 		/// </summary>
 		public void SetState() {
 			caption.Show();
