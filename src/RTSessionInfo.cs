@@ -6,17 +6,10 @@ using GameSparks.Api.Messages;
 /// </summary>
 public class RTSessionInfo
 {
-    private string hostURL;
-    private int portID;
-    private string matchID;
     private List<RTPlayer> playerList = new List<RTPlayer>();
 
     public RTSessionInfo(MatchFoundMessage message)
     {
-        hostURL = message.Host;
-        portID = (int)message.Port;
-        matchID = message.MatchId;
-
         foreach (MatchFoundMessage._Participant participant in message.Participants)
         {
             playerList.Add(new RTPlayer(participant.DisplayName, (int)participant.PeerId));

@@ -1,5 +1,5 @@
 // Stands in for the Google Mobile Ads SDK's RewardBasedVideoAd and the ad service behind it: no
-// network; an ad loads on a later frame (fails while the device is offline or when NoFill is set),
+// network; an ad loads on a later frame (fails while the device is offline),
 // shows for VideoSeconds of real time, then rewards and closes. Close() is the viewer leaving early:
 // closed without a reward.
 using System;
@@ -9,11 +9,8 @@ namespace GoogleMobileAds.Api
 {
     public class RewardBasedVideoAd
     {
-        // The ad unit's reward and the service's answers; a host or test may change them.
-        public static string RewardType = "skipasses";
-        public static double RewardAmount = 10;
+        // How long a video plays; a host or test may change it.
         public static float VideoSeconds = 15f;
-        public static bool NoFill;
 
         public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
 
@@ -33,11 +30,9 @@ namespace GoogleMobileAds.Api
             LastRequest = request;
             Engine.Post(() =>
             {
-                string error = Application.internetReachability == NetworkReachability.NotReachable ? "Network Error"
-                    : NoFill ? "No fill" : null;
-                if (error != null)
+                if (Application.internetReachability == NetworkReachability.NotReachable)
                 {
-                    if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = error });
+                    if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "Network Error" });
                     return;
                 }
                 loaded = true;
@@ -67,7 +62,7 @@ namespace GoogleMobileAds.Api
         void Finish(bool watched)
         {
             IsShowing = false;
-            if (watched && OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = RewardType, Amount = RewardAmount });
+            if (watched && OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "skipasses", Amount = 10 });
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
         }
     }

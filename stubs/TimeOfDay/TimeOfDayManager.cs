@@ -12,6 +12,6 @@ namespace AC.TimeOfDaySystemFree
         [SerializeField]
         private Color fogColor = Color.white;
 
-        public Color FogColor { get { return fogColor; } set { fogColor = value; } }
+        public Color FogColor { get { return fogColor; } }
     }
 }

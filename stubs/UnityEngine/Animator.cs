@@ -47,7 +47,6 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
-            get { return m_Controller; }
             set { m_Controller = value; Reset(); }
         }
 

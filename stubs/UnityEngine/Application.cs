@@ -16,8 +16,8 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static string version { get { return Engine.Version; } }
         public static NetworkReachability internetReachability { get { return Engine.Reachability; } }
-        // -1 until set, as in Unity (the phone then runs at its default 30 fps).
-        public static int targetFrameRate { get; set; } = -1;
+        // -1 as in Unity when nothing sets it (the phone then runs at its default 30 fps).
+        public static int targetFrameRate { get; } = -1;
         public static void OpenURL(string url) { Engine.OpenURL(url); }
     }
 

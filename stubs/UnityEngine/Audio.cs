@@ -30,11 +30,11 @@ namespace UnityEngine
         AudioSource() { s_All.Add(this); }
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
-        public bool loop { get { return m_Loop; } set { m_Loop = value; } }
+        public bool loop { set { m_Loop = value; } }
         public bool mute { get { return m_Mute; } set { m_Mute = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-        public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
-        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
+        public float pitch { set { m_Pitch = value; } }
+        public bool playOnAwake { set { m_PlayOnAwake = value; } }
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
 
         public void Play() { PlayDelayed(0f); }

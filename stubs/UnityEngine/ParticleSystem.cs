@@ -15,7 +15,7 @@ namespace UnityEngine
 
         ParticleSystem() { }
 
-        public bool loop { get { return m_Loop; } set { m_Loop = value; } }
+        public bool loop { set { m_Loop = value; } }
         public void Play() { }
         public void Pause() { }
 
@@ -26,7 +26,7 @@ namespace UnityEngine
         public struct MinMaxCurve
         {
             public ParticleSystemCurveMode mode { get; set; }
-            public float constant { get { return constantMax; } set { constantMax = value; } }
+            public float constant { set { constantMax = value; } }
             public float constantMin { get; set; }
             public float constantMax { get; set; }
             public MinMaxCurve(float constant) : this() { mode = ParticleSystemCurveMode.Constant; constantMax = constant; }
@@ -46,7 +46,7 @@ namespace UnityEngine
             readonly ParticleSystem m_System;
             internal EmissionModule(ParticleSystem system) { m_System = system; }
             public bool enabled { get { return m_System.m_EmissionEnabled; } set { m_System.m_EmissionEnabled = value; } }
-            public MinMaxCurve rate { get { return m_System.m_Rate; } set { m_System.m_Rate = value; } }
+            public MinMaxCurve rate { set { m_System.m_Rate = value; } }
             public void SetBursts(Burst[] bursts) { m_System.m_Bursts = (Burst[])bursts.Clone(); }
         }
 
@@ -54,17 +54,17 @@ namespace UnityEngine
         {
             readonly ParticleSystem m_System;
             internal VelocityOverLifetimeModule(ParticleSystem system) { m_System = system; }
-            public MinMaxCurve x { get { return m_System.m_VelocityX; } set { m_System.m_VelocityX = value; } }
-            public MinMaxCurve z { get { return m_System.m_VelocityZ; } set { m_System.m_VelocityZ = value; } }
+            public MinMaxCurve x { set { m_System.m_VelocityX = value; } }
+            public MinMaxCurve z { set { m_System.m_VelocityZ = value; } }
         }
 
         public struct ForceOverLifetimeModule
         {
             readonly ParticleSystem m_System;
             internal ForceOverLifetimeModule(ParticleSystem system) { m_System = system; }
-            public MinMaxCurve x { get { return m_System.m_ForceX; } set { m_System.m_ForceX = value; } }
-            public MinMaxCurve y { get { return m_System.m_ForceY; } set { m_System.m_ForceY = value; } }
-            public MinMaxCurve z { get { return m_System.m_ForceZ; } set { m_System.m_ForceZ = value; } }
+            public MinMaxCurve x { set { m_System.m_ForceX = value; } }
+            public MinMaxCurve y { set { m_System.m_ForceY = value; } }
+            public MinMaxCurve z { set { m_System.m_ForceZ = value; } }
         }
     }
 }

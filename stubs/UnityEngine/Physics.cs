@@ -52,7 +52,7 @@ namespace UnityEngine
 
         protected Collider() { Physics.s_Colliders.Add(this); }
 
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+        public bool enabled { set { m_Enabled = value; } }
         public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
         public Rigidbody attachedRigidbody
         {

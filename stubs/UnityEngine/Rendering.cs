@@ -78,18 +78,9 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         [SerializeField] Mesh m_Mesh;
-        bool m_Instanced;
         MeshFilter() { }
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; m_Instanced = false; } }
-        public Mesh mesh
-        {
-            get
-            {
-                if (!m_Instanced && m_Mesh != null) { m_Mesh = new Mesh { name = m_Mesh.name + " Instance", bounds = m_Mesh.bounds }; m_Instanced = true; }
-                return m_Mesh;
-            }
-            set { m_Mesh = value; m_Instanced = false; }
-        }
+        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
+        public Mesh mesh { set { m_Mesh = value; } }
     }
 
     public sealed class Camera : Behaviour

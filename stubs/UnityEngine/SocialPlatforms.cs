@@ -2,5 +2,5 @@
 // (one real type so the namespace exists).
 namespace UnityEngine.SocialPlatforms
 {
-    public enum TimeScope { Today = 0, Week = 1, AllTime = 2 }
+    public enum TimeScope { }
 }

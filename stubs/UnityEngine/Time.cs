@@ -15,7 +15,7 @@ namespace UnityEngine
         public static float time { get { return (float)(s_InFixedUpdate ? s_FixedTime : s_Time); } }
         public static float deltaTime { get { return s_InFixedUpdate ? s_FixedDeltaTime : s_DeltaTime; } }
         public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
-        public static float fixedDeltaTime { get { return s_FixedDeltaTime; } set { s_FixedDeltaTime = value > 0.0001f ? value : 0.0001f; } }
+        public static float fixedDeltaTime { get { return s_FixedDeltaTime; } }
         public static float fixedUnscaledDeltaTime { get { return s_TimeScale > 0f ? s_FixedDeltaTime / s_TimeScale : s_FixedDeltaTime; } }
         public static float timeScale
         {

@@ -20,7 +20,6 @@ namespace InfiniteRunner.InfiniteGenerator
         public float maxDistance = -1f;
 
         protected GameplayObject thisObject;
-        protected int thisObjectIndex = -1;
 
         public virtual void Init()
         {
@@ -32,10 +31,6 @@ namespace InfiniteRunner.InfiniteGenerator
         /// </summary>
         public virtual void AssignIndexToObject(InfiniteObject infiniteObject, int objectIndex)
         {
-            if (infiniteObject == thisObject)
-            {
-                thisObjectIndex = objectIndex;
-            }
         }
 
         public virtual bool CanSpawnObject(float distance, ObjectSpawnData spawnData)

@@ -23,7 +23,6 @@ namespace InfiniteRunner.InfiniteObjects
         private Transform startParent;
         private bool startPositionTaken;
         private bool destroyOnDeactivation;
-        private int localIndex = -1;
 
         /// <summary>
         /// Can run more than once on the same object; the start position is only taken the first
@@ -163,7 +162,6 @@ namespace InfiniteRunner.InfiniteObjects
 
         public void SetLocalIndex(int localIndex)
         {
-            this.localIndex = localIndex;
         }
     }
 }
