@@ -9,6 +9,9 @@ namespace Host
     // (achievement toasts, the info panel and loader, the curtain, the store's messages).
     static partial class MainScene
     {
+        // A development build (the option --development), which shows the developer panel in the settings.
+        public static bool Development;
+
         static void Menus(Canvas[] states, out SettingsGameSync gameSync)
         {
             CanvasLogicMainMenu menu = State<CanvasLogicMainMenu>(states, GUIState.MainMenu);
@@ -206,8 +209,8 @@ namespace Host
             Ui.Set(controller, "connectButtonBackground", Ui.Add<UIGradient>(connect.transform, "background"));
             Ui.Clicks(root, ClickType.SettingsCredits, ClickType.SettingsThirdPartyLibraries, ClickType.SettingsHelpAndSupport,
                 ClickType.SettingsGameCenter, ClickType.SettingsNotifications, ClickType.PrivacyPolicyButton, ClickType.TermsOfServiceButton);
-            // The developer panel is shown: this is a development build.
-            GameObject debug = Ui.Obj("Debug", root);
+            // The developer panel is shown only in a development build.
+            GameObject debug = Ui.Obj("Debug", root, Development);
             Ui.Clicks(debug.transform, ClickType.ResetPlayerPrefs, ClickType.ResetAchievements, ClickType.ThrowException, ClickType.AddCoins);
             Ui.Set(controller, "debugSettings", debug);
             Ui.Fill(controller);

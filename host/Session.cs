@@ -16,7 +16,7 @@ namespace Host
     public sealed class Session
     {
         public const string Usage =
-            "options: --save DIR (save folder, default ./save) --device ID --play ACCOUNT --seed N --version V\n" +
+            "options: --save DIR (save folder, default ./save) --device ID --play ACCOUNT --seed N --version V --development\n" +
             "actions: tap NAME | type FIELD TEXT | swipe left|right|up|down | hold SECONDS | wait SECONDS\n" +
             "         back | background | foreground | offline | online | screen | quit | opponent join|leave";
 
@@ -40,6 +40,7 @@ namespace Host
             string save = "save";
             for (int i = 0; i < args.Length; i++)
             {
+                if (args[i] == "--development") { MainScene.Development = true; continue; }
                 string value = i + 1 < args.Length ? args[++i] : throw new ArgumentException(args[i] + " needs a value");
                 switch (args[i - 1])
                 {

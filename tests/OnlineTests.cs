@@ -61,7 +61,7 @@ public class OnlineTests : GameTest
     {
         long yesterday = DateTime.UtcNow.AddDays(-1).ToFileTimeUtc(), tomorrow = DateTime.UtcNow.AddDays(1).ToFileTimeUtc();
         ServerKnows(Account("ann", "Ann", Phone, coins: 500, updated: yesterday));
-        using (var game = new GameSession(Save, "--device", Phone))
+        using (var game = new GameSession(Save, "--device", Phone, "--development"))
         {
             // Offline, the debug panel's coins are only kept here (the server's copy of the request is lost on quit).
             game.Do("offline");

@@ -20,6 +20,8 @@ public class SettingsTests : GameTest
         {
             string settings = OpenSettings(game);
             Assert.Contains("== Settings ==\n  [GoBackSettings]\n  SettingsMenu: <OnMusicChange: on> | <OnSFXChange: on>", settings.Replace("\r", ""));
+            // Not a development build: no developer panel.
+            Assert.DoesNotContain("Debug:", settings);
 
             game.Do("tap SettingsCredits");
             Assert.Contains("  Credits: Credits \"", game.Do("screen"));
@@ -124,7 +126,7 @@ public class SettingsTests : GameTest
     [Fact]
     public void DebugPanelAddsCoinsResetsAndThrows()
     {
-        using (var game = new GameSession(Save))
+        using (var game = new GameSession(Save, "--development"))
         {
             game.Do("tap CheckboxPrivacyPolicy");
             game.Do("tap ContinueConsent");

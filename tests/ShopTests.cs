@@ -6,7 +6,7 @@ using Xunit;
 // upgrading power-ups, equipping, and exchanging coins for ski passes.
 public class ShopTests : GameTest
 {
-    // Coins from the debug panel (20,000 a tap), then into the shop; each exchange there turns 50,000 coins
+    // Coins from the debug panel of a development build (20,000 a tap), then into the shop; each exchange there turns 50,000 coins
     // into 30 ski passes (the first purchase also completes "I Really Like This Game": 10 more).
     static void EnterShop(GameSession game, int coinTaps = 0, int exchanges = 0)
     {
@@ -104,7 +104,7 @@ public class ShopTests : GameTest
     [Fact]
     public void ExchangeTurnsCoinsIntoSkipasses()
     {
-        using (var game = new GameSession(Save))
+        using (var game = new GameSession(Save, "--development"))
         {
             EnterShop(game, coinTaps: 3);
             game.Do("tap Selected:ITEMS");
@@ -123,7 +123,7 @@ public class ShopTests : GameTest
     [Fact]
     public void PurchasesAreRefusedWithoutEnoughFunds()
     {
-        using (var game = new GameSession(Save))
+        using (var game = new GameSession(Save, "--development"))
         {
             EnterShop(game, coinTaps: 2);
             game.Do("tap Selected:ITEMS");
@@ -143,7 +143,7 @@ public class ShopTests : GameTest
     [Fact]
     public void BoughtCharacterIsEquipped()
     {
-        using (var game = new GameSession(Save))
+        using (var game = new GameSession(Save, "--development"))
         {
             EnterShop(game, coinTaps: 5, exchanges: 2);
             game.Do("tap Selected:AVATAR");
@@ -172,7 +172,7 @@ public class ShopTests : GameTest
     [Fact]
     public void EquippedBoardSetsTheStartMultiplier()
     {
-        using (var game = new GameSession(Save))
+        using (var game = new GameSession(Save, "--development"))
         {
             EnterShop(game, coinTaps: 5, exchanges: 2);
             game.Do("tap Selected:BOARDS");
@@ -219,7 +219,7 @@ public class ShopTests : GameTest
     [Fact]
     public void PowerUpsAreUpgradedLevelByLevel()
     {
-        using (var game = new GameSession(Save))
+        using (var game = new GameSession(Save, "--development"))
         {
             EnterShop(game, coinTaps: 1);
             game.Do("tap Selected:ITEMS");

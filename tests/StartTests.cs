@@ -7,7 +7,7 @@ public class StartTests : GameTest
     [Fact]
     public void MainMenuShowsTheSavedStateAgainOnTheNextStart()
     {
-        using (var game = new GameSession(Save, "--version", "2.5"))
+        using (var game = new GameSession(Save, "--version", "2.5", "--development"))
         {
             string menu = game.Do("screen");
             Assert.StartsWith("== MainMenu ==", menu);
