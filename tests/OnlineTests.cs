@@ -4,7 +4,7 @@ using System.IO;
 using System.Text.Json;
 using Xunit;
 
-// Issue 9, the account jobs through the GameSparks and Play Games stand-ins: device sign-in with the account
+// The account jobs through the GameSparks and Play Games stand-ins: device sign-in with the account
 // restore and its save arbitration, the name setter, the leaderboard, and Connect to Google Play with the
 // account switch. The server's store is written first where the server is to know an account already.
 public class OnlineTests : GameTest
@@ -61,7 +61,7 @@ public class OnlineTests : GameTest
     {
         long yesterday = DateTime.UtcNow.AddDays(-1).ToFileTimeUtc(), tomorrow = DateTime.UtcNow.AddDays(1).ToFileTimeUtc();
         ServerKnows(Account("ann", "Ann", Phone, coins: 500, updated: yesterday));
-        using (var game = new GameSession(Save, "--device", Phone))
+        using (var game = new GameSession(Save, "--device", Phone, "--development"))
         {
             // Offline, the debug panel's coins wait on the device for the server (its request is kept over the quit).
             game.Do("offline");

@@ -1,13 +1,13 @@
 using Xunit;
 
-// The start (issue 6): the loading screen loads the game and signs in; the main menu shows what the game's
+// The start: the loading screen loads the game and signs in; the main menu shows what the game's
 // own code put there; quit saves, and a second start on the same save folder finds it.
 public class StartTests : GameTest
 {
     [Fact]
     public void MainMenuShowsTheSavedStateAgainOnTheNextStart()
     {
-        using (var game = new GameSession(Save, "--version", "2.5"))
+        using (var game = new GameSession(Save, "--version", "2.5", "--development"))
         {
             string menu = game.Do("screen");
             Assert.StartsWith("== MainMenu ==", menu);
