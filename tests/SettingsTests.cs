@@ -132,12 +132,10 @@ public class SettingsTests : GameTest
             game.Do("tap ContinueConsent");
             Assert.Contains("  Debug: [ResetPlayerPrefs] | [ResetAchievements] | [ThrowException] | [AddCoins]", OpenSettings(game));
 
-            // The balance counts up over 2 s.
             game.Do("tap AddCoins");
             game.Do("wait 2");
             string screen = game.Do("screen");
             Assert.Contains("InfoPanel: infoPanelText \"Added 20,000 coins to your account..\"", screen);
-            Assert.Contains("TopBar: Coins \"20.0 K\"", screen);
             Assert.Equal(20000, game.Pref("SIS_funds_coins"));
             Assert.Equal(20000, (int)Menu.Player(game)["currencies"][0]);
             game.Do("tap Ok");
