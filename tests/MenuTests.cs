@@ -35,9 +35,13 @@ public class MenuTests : GameTest
         }
     }
 
+    // Yesterday's mission was done: the new day's is drawn, with its badge, open and counting down to midnight.
     [Fact]
     public void DailyMissionIsDrawnOnANewDayWithItsBadgeAndTimeToMidnight()
     {
+        DateTime yesterday = DateTime.Now.AddDays(-1);
+        Menu.SavePrefs(Save, ("prefs_LastDayPlayed", yesterday.Day), ("prefs_LastMonthPlayed", yesterday.Month),
+            ("prefs_IsTodaysMissionComplete", 1));
         using (var game = new GameSession(Save))
         {
             string menu = game.Do("screen");
@@ -67,7 +71,7 @@ public class MenuTests : GameTest
     }
 
     // The draw happens only when the stored last day is not today: the same day keeps the mission, and a
-    // completed one leaves no badge; a new day draws again and opens it.
+    // completed one leaves no badge.
     [Fact]
     public void DailyMissionIsDrawnOnlyOnANewDay()
     {
@@ -93,17 +97,6 @@ public class MenuTests : GameTest
             game.Do("tap ShowDailyMission");
             Assert.Contains("dailyMissionDescriptionText \"Jump out of a halfpipe and land on its other side /  and win 20 ski passes!\"",
                 Menu.Line(game.Do("screen"), "DailyMission"));
-        }
-        Menu.SavePrefs(Save, ("prefs_LastDayPlayed", today.AddDays(-1).Day), ("prefs_LastMonthPlayed", today.AddDays(-1).Month),
-            ("prefs_IsTodaysMissionComplete", 1));
-        using (var game = new GameSession(Save))
-        {
-            Assert.Contains("[ShowMenu \"1\"]", game.Do("screen"));
-            Assert.Equal(0, game.Pref("prefs_IsTodaysMissionComplete"));
-            Assert.Equal(today.Day, game.Pref("prefs_LastDayPlayed"));
-            game.Do("tap ShowMenu");
-            game.Do("tap ShowDailyMission");
-            Assert.Contains("dailyMissionIncomplete \"not done yet\"", Menu.Line(game.Do("screen"), "DailyMission"));
         }
     }
 
