@@ -301,6 +301,9 @@ public class ConnectionManager : MonoBehaviour
 
     void OnMatchFound(MatchFoundMessage _message)
     {
+        // A match found after the player left the lobby is not joined.
+        if (!_App.instance.multiplayerContent.activeSelf)
+            return;
         tempRTSessionInfo = new RTSessionInfo(_message);
 
         StringBuilder sb = new StringBuilder();

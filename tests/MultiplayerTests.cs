@@ -129,6 +129,17 @@ public class MultiplayerTests : GameTest
             string screen = game.Do("screen");
             Assert.StartsWith("== MainMenu ==", screen);
             Assert.DoesNotContain("Countdown", screen);
+
+            // Left before a match is found: neither the match found afterwards nor a later one is joined, and a run
+            // starts as offline (its score the distance, not a rank).
+            game.Do("tap Multiplayer");
+            game.Do("tap BackFromLobby");
+            game.Do("wait 16");
+            Assert.StartsWith("== MainMenu ==", game.Do("screen"));
+            Assert.False(Connected(game));
+            game.Do("tap StartGame");
+            game.Do("wait 10");
+            Assert.Matches("^== InGame ==\n  textScore \"\\d{2,}\"", game.Do("screen"));
         }
     }
 
