@@ -253,10 +253,14 @@ namespace InfiniteRunner.Game
 
             SetAllPlayersReadyData(replayState);
             yield return StartCoroutine(WaitForSetup());
-
-            yield return StartCoroutine(PlayerGetReady(replayState));
             // The state returns to Inactive if the run is ended or quit during a step, so every
             // await is followed by this check to abandon the start sequence.
+            if (gameState == GameState.Inactive)
+            {
+                yield break;
+            }
+
+            yield return StartCoroutine(PlayerGetReady(replayState));
             if (gameState == GameState.Inactive)
             {
                 yield break;
@@ -381,7 +385,7 @@ namespace InfiniteRunner.Game
                 // until it has arrived before syncing the clock.
                 if(!network.IsManager)
                 {
-                    while (!network.TrackReceived)
+                    while (!network.TrackReceived && network.IsOnline)
                     {
                         yield return null;
                     }
@@ -390,11 +394,15 @@ namespace InfiniteRunner.Game
 
                 network.SERVER_Send_SyncClock();
 
-                // Every client blocks here until the network reports that all peers are ready.
-                // There is no timeout.
-                while (!network.IsEveryoneReady)
+                // Every client blocks here until the network reports that all peers are ready,
+                // or the session ends, which ends the start. There is no timeout.
+                while (!network.IsEveryoneReady && network.IsOnline)
                 {
                     yield return null;
+                }
+                if (!network.IsOnline)
+                {
+                    gameState = GameState.Inactive;
                 }
             }
             yield break;
