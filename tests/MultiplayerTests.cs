@@ -108,6 +108,8 @@ public class MultiplayerTests : GameTest
             Assert.Contains("GSM| Player 2 Disconnected", game.Log.ToString());
             Assert.Equal(new[] { 1 }, Riders(game).Cast<int>());
             Assert.Contains("== InGame ==\n  textScore \"1\"", game.Do("screen"));
+            // Its rider had a power-up manager too; this rider's keeps running the power-ups.
+            Assert.Same(Instance(game, "InfiniteRunner.Player.PlayerController"), Get(Instance(game, "InfiniteRunner.Player.PowerUpManager"), "thisPlayer"));
         }
     }
 

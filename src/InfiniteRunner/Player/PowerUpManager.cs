@@ -20,7 +20,9 @@ namespace InfiniteRunner.Player
 
         void Awake()
         {
-            instance = this;
+            // The first manager to wake is the local player's; an opponent's rider has one too.
+            if (instance == null)
+                instance = this;
             m_callbackEndNow = new Callback(DeactivatePowerup);
             m_callbackEndSoon = new Callback(PowerupEndingSoon);
         }
