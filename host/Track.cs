@@ -72,7 +72,8 @@ namespace Host
             singleManager.platformParent = platformParent;
             singleManager.sceneParent = sceneParent;
 
-            // Online races draw clones from prefab arrays; the first platform is the finish line.
+            // Online races draw clones from prefab arrays; the first platform is the finish line. Lanes
+            // with a pit or river are left out: online a fall ends no run and nothing revives the rider.
             GameObject multi = new GameObject("InfiniteObjectManager_Multiplayer");
             multi.SetActive(false);
             SingleSection(multi);
@@ -80,7 +81,11 @@ namespace Host
             multiManager.platformParent = platformParent;
             multiManager.sceneParent = sceneParent;
             var platforms = new List<PlatformObject> { PrefabOf("Finish", TrackPieces.FinishLine) };
-            foreach (Func<PlatformObject> lane in TrackPieces.Lanes) platforms.Add(PrefabOf("Lane", lane));
+            foreach (Func<PlatformObject> lane in TrackPieces.Lanes)
+            {
+                PlatformObject platform = PrefabOf("Lane", lane);
+                if (!Array.Exists(platform.GetComponentsInChildren<ObstacleObject>(true), o => o.gameOverType == GameOverType.Pit)) platforms.Add(platform);
+            }
             var scenes = new List<SceneObject>();
             foreach (Func<SceneObject> world in TrackPieces.Worlds) scenes.Add(PrefabOf("World", world));
             multiManager.platforms = platforms.ToArray();

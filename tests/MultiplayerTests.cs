@@ -13,9 +13,9 @@ public class MultiplayerTests : GameTest
 
     // The tutorial would pause every first run (online the pause screen only covers the race); a player who knows
     // the game switches it off.
-    static GameSession Start(string save, int seed)
+    static GameSession Start(string save, int? seed)
     {
-        var game = new GameSession(save, "--seed", seed.ToString());
+        var game = seed == null ? new GameSession(save) : new GameSession(save, "--seed", seed.ToString());
         foreach (string action in new[] { "tap ShowMenu", "tap OpenSettings", "tap OnTutorialChange", "tap GoBackSettings", "tap ShowMenu" })
             game.Do(action);
         return game;
@@ -147,12 +147,12 @@ public class MultiplayerTests : GameTest
 
     // The one long test: a whole race against the opponent's rider (it does not ride itself, so this phone shows
     // it where its own simulation puts it), to the finish line, the podium and back. Nobody steers: online a hit
-    // only slows a rider, but a pit or river not jumped stops it for good, so the seed is one whose track has
-    // neither; the game's debug switch for the highest speed keeps the race short.
+    // only slows a rider, and the online track has no pit or river, so any track can be finished; the game's debug
+    // switch for the highest speed keeps the race short.
     [Fact]
     public void ARaceAgainstTheOpponentEndsOnThePodium()
     {
-        using (var game = Start(Save, 9))
+        using (var game = Start(Save, null))
         {
             game.SetStatic("_Cn", "debug_useMaxSpeed", true);
             game.Do("tap Multiplayer");
