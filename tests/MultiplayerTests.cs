@@ -13,9 +13,9 @@ public class MultiplayerTests : GameTest
 
     // The tutorial would pause every first run (online the pause screen only covers the race); a player who knows
     // the game switches it off.
-    static GameSession Start(string save, int seed)
+    static GameSession Start(string save, int? seed)
     {
-        var game = new GameSession(save, "--seed", seed.ToString());
+        var game = seed == null ? new GameSession(save) : new GameSession(save, "--seed", seed.ToString());
         foreach (string action in new[] { "tap ShowMenu", "tap OpenSettings", "tap OnTutorialChange", "tap GoBackSettings", "tap ShowMenu" })
             game.Do(action);
         return game;
@@ -108,6 +108,8 @@ public class MultiplayerTests : GameTest
             Assert.Contains("GSM| Player 2 Disconnected", game.Log.ToString());
             Assert.Equal(new[] { 1 }, Riders(game).Cast<int>());
             Assert.Contains("== InGame ==\n  textScore \"1\"", game.Do("screen"));
+            // Its rider had a power-up manager too; this rider's keeps running the power-ups.
+            Assert.Same(Instance(game, "InfiniteRunner.Player.PlayerController"), Get(Instance(game, "InfiniteRunner.Player.PowerUpManager"), "thisPlayer"));
         }
     }
 
@@ -129,17 +131,28 @@ public class MultiplayerTests : GameTest
             string screen = game.Do("screen");
             Assert.StartsWith("== MainMenu ==", screen);
             Assert.DoesNotContain("Countdown", screen);
+
+            // Left before a match is found: neither the match found afterwards nor a later one is joined, and a run
+            // starts as offline (its score the distance, not a rank).
+            game.Do("tap Multiplayer");
+            game.Do("tap BackFromLobby");
+            game.Do("wait 16");
+            Assert.StartsWith("== MainMenu ==", game.Do("screen"));
+            Assert.False(Connected(game));
+            game.Do("tap StartGame");
+            game.Do("wait 10");
+            Assert.Matches("^== InGame ==\n  textScore \"\\d{2,}\"", game.Do("screen"));
         }
     }
 
     // The one long test: a whole race against the opponent's rider (it does not ride itself, so this phone shows
     // it where its own simulation puts it), to the finish line, the podium and back. Nobody steers: online a hit
-    // only slows a rider, but a pit or river not jumped stops it for good, so the seed is one whose track has
-    // neither; the game's debug switch for the highest speed keeps the race short.
+    // only slows a rider, and the online track has no pit or river, so any track can be finished; the game's debug
+    // switch for the highest speed keeps the race short.
     [Fact]
     public void ARaceAgainstTheOpponentEndsOnThePodium()
     {
-        using (var game = Start(Save, 9))
+        using (var game = Start(Save, null))
         {
             game.SetStatic("_Cn", "debug_useMaxSpeed", true);
             game.Do("tap Multiplayer");
