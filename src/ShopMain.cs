@@ -93,10 +93,8 @@ public class ShopMain : MonoBehaviour
             if (anim != null)
             {
                 anim.SetTrigger(ShopAnimation.SelectChar.ToString());
-                // The shop closes only when an Animator is found; otherwise it stays open and
-                // locked.
-                StartCoroutine(WaitForWalkAway(anim));
             }
+            StartCoroutine(WaitForWalkAway(anim));
 
             audioManager.PlaySoundEffect(InfiniteRunner.Game.SoundEffects.GUIButtonEquip);
         }
