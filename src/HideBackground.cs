@@ -15,6 +15,7 @@ public class HideBackground : MonoBehaviour
     public float fadingTime;
 
     private bool backgroundShown = true;
+    private Coroutine fade;
 
 // Use this for initialization
 void Start ()
@@ -35,16 +36,18 @@ void Start ()
 
         if (curtain != null)
         {
+            if (fade != null)
+                StopCoroutine(fade);
             if (backgroundShown == false)
             {
-                StartCoroutine(Darken());
+                fade = StartCoroutine(Darken());
                 // While the background is hidden, the curtain catches raycasts so clicks do not
                 // reach what is under it.
                 curtain.raycastTarget = true;
             }
             else
             {
-                StartCoroutine(Ligthen());
+                fade = StartCoroutine(Ligthen());
                 curtain.raycastTarget = false;
             }
         }

@@ -142,6 +142,22 @@ public class MenuTests : GameTest
         }
     }
 
+    // Toggled back before the curtain has darkened, the curtain clears again along with the background.
+    [Fact]
+    public void ToggleBackgroundBackDuringTheFadeClearsTheCurtain()
+    {
+        using (var game = new GameSession(Save))
+        {
+            game.Do("tap ToggleBackground");
+            Assert.DoesNotContain("StartGame", game.Do("screen"));
+            game.Do("tap ToggleBackground");
+            game.Do("wait 1");
+            Assert.Contains("[StartGame]", game.Do("screen"));
+            dynamic menu = Menu.Get(game, "InfiniteRunner.Game.GUI.CanvasLogicMainMenu", "instance");
+            Assert.True((float)menu.GetComponent(game.Type("HideBackground")).curtain.color.a <= 0f);
+        }
+    }
+
     [Fact]
     public void NameSetterStripsInvalidCharactersAndSendsTheNameToTheServer()
     {
