@@ -68,10 +68,12 @@ public class InputController : MonoBehaviour
 			return;
         if (_Cn.IsMobile())
         {
-            // Slots are indexed by position in the touch list, and the arrays hold five.
-            for (int i = 0; i < Input.touches.Length; i++)
+            // Slots are indexed by finger id; the arrays hold five, so further fingers are ignored.
+            foreach (Touch t in Input.touches)
             {
-                Touch t = Input.touches[i];
+                int i = t.fingerId;
+                if (i >= acceptInput.Length)
+                    continue;
 
                 if (t.phase == TouchPhase.Began)
                 {

@@ -211,6 +211,27 @@ public class RunTests : GameTest
         }
     }
 
+    // Six fingers put down 100 px apart, held still; the first lifts after a tap. No finger takes another's
+    // start point for a swipe, and the sixth, past the five the game follows, is left alone.
+    [Fact]
+    public void FingersHeldStillTogetherMakeNoSwipe()
+    {
+        using (GameSession game = Ready(9))
+        {
+            Play(game, "tap StartGame", "wait 6");
+            MethodInfo touch = game.Type("UnityEngine.Engine").GetMethod("Touch");
+            for (int finger = 0; finger < 6; finger++)
+            {
+                object at = Activator.CreateInstance(game.Type("UnityEngine.Vector2"), 200f + 100f * finger, 500f);
+                foreach (string phase in finger == 0 ? new[] { "Began", "Ended" } : new[] { "Began", "Moved", "Moved", "Ended" })
+                    touch.Invoke(null, new[] { finger, Enum.Parse(game.Type("UnityEngine.TouchPhase"), phase), at });
+            }
+            Play(game, "wait 1");
+            Assert.Equal(0f, X(game));
+            Assert.DoesNotContain("Exception", game.Log.ToString());
+        }
+    }
+
     [Fact]
     public void HalfpipeKickerThrowsTheRiderUpTheWallAndTheLandingTurnsInward()
     {
