@@ -24,6 +24,7 @@ public class PersistentUI : MonoBehaviour {
 	private Image overlay;
 
 	private bool hideSoon;
+	private Coroutine hideAfter;
 
 	private void Awake() {
 		instance = this;
@@ -35,6 +36,7 @@ public class PersistentUI : MonoBehaviour {
 
 		loader.SetActive(false);
 		infoPanel.SetActive(true);
+		hideSoon = false;
 	}
 	/// <summary>
 	/// A timeToHide of zero or less, including the default -1, leaves the loader up with no
@@ -47,14 +49,16 @@ public class PersistentUI : MonoBehaviour {
 
 		loaderText.text = text;
 
+		if (hideAfter != null)
+			StopCoroutine(hideAfter);
 		if (0 < timeToHide) {
 			hideSoon = true;
-			StartCoroutine(HideAfter(timeToHide));
+			hideAfter = StartCoroutine(HideAfter(timeToHide));
 		}
 	}
 	/// <summary>
-	/// Hide clears hideSoon, so a loader closed before the wait ends does not turn into the error
-	/// panel.
+	/// Hide and ShowInfoPanel clear hideSoon, and a new loader stops the wait of the one before, so
+	/// a loader closed or replaced before the wait ends does not turn into the error panel.
 	/// </summary>
 	private IEnumerator HideAfter(float timeToHide) {
 		yield return new WaitForSeconds(timeToHide);

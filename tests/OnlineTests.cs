@@ -137,6 +137,29 @@ public class OnlineTests : GameTest
         }
     }
 
+    // Without a Play account the link's loader waits its 30 s, then says it went wrong. A message shown over it
+    // is not replaced when that wait ends, and the wait of a loader closed earlier does not cut a new one short.
+    [Fact]
+    public void ConnectWithoutAPlayAccountTimesOutOnlyItsOwnLoader()
+    {
+        using (var game = new GameSession(Save, "--device", Phone))
+        {
+            foreach (string action in new[] { "tap ShowMenu", "tap OpenSettings", "tap OnClickGameServiceSync", "tap OnClickAccept" })
+                game.Do(action);
+            Assert.Contains("InfoPanel: loaderText \"Linking your account...\"", game.Do("screen"));
+            foreach (string action in new[] { "offline", "tap ShareHighscore", "online", "wait 31" })
+                game.Do(action);
+            Assert.Contains("InfoPanel: infoPanelText \"Oops! ", game.Do("screen"));
+
+            foreach (string action in new[] { "tap Ok", "tap OnClickGameServiceSync", "tap OnClickAccept", "offline", "tap ShareHighscore",
+                "tap Ok", "online", "tap OnClickGameServiceSync", "tap OnClickAccept", "wait 29" })
+                game.Do(action);
+            Assert.Contains("InfoPanel: loaderText \"Linking your account...\"", game.Do("screen"));
+            game.Do("wait 2");
+            Assert.Contains("InfoPanel: infoPanelText \"Something went wrong. Please try again later.\"", game.Do("screen"));
+        }
+    }
+
     // The Play account is Alice's: the restore popup shows her; declining keeps this device's player, accepting
     // signs this device in as Alice (its own achievements and statistics cleared first) and restores her.
     [Fact]
