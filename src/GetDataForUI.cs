@@ -28,6 +28,10 @@ public class GetDataForUI : MonoBehaviour {
         ConnectionManager.AccountDetailsSucceededEvent += OnEnable;
     }
 
+    private void OnDestroy() {
+        ConnectionManager.AccountDetailsSucceededEvent -= OnEnable;
+    }
+
     /// <summary>
     /// The method returns early without touching the label if the stats or the Text are not ready
     /// yet.

@@ -25,6 +25,10 @@ public class UsernameGetter : MonoBehaviour {
 		ConnectionManager.AccountDetailsSucceededEvent += new System.Action(SetNameFromPlayerPrefs);
 	}
 
+	private void OnDestroy() {
+		ConnectionManager.AccountDetailsSucceededEvent -= new System.Action(SetNameFromPlayerPrefs);
+	}
+
 	public void SetNameFromPlayerPrefs() {
 		var text = gameObject.GetComponent<Text>();
 		text.text = playerUsername;
