@@ -182,11 +182,9 @@ public class _Cn
 	/// <returns>The human readable string in format 'Xh Ym' (with seconds: 'Xh Ym Zs') </returns>
 	public static string TransformFloatIntoTime(float t, bool addLeadingZero = false, bool withSeconds = false)
 	{
-		// TimeSpan.Hours wraps at 24, so whole days are dropped: 90000 s gives "1h 0m", not 25
-		// hours.
 		TimeSpan timeSpan = TimeSpan.FromSeconds (t);
 
-		string textHours = string.Format(((timeSpan.Hours < 10) && addLeadingZero) ? "0{0}" : "{0}", timeSpan.Hours);
+		string textHours = string.Format(((timeSpan.TotalHours < 10) && addLeadingZero) ? "0{0}" : "{0}", (int)timeSpan.TotalHours);
 		string textMins = string.Format(((timeSpan.Minutes < 10) && addLeadingZero) ? "0{0}" : "{0}", timeSpan.Minutes);
 		string textSecs = string.Format(((timeSpan.Seconds < 10) && addLeadingZero) ? "0{0}" : "{0}", timeSpan.Seconds);
 

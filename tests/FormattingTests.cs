@@ -10,11 +10,11 @@ public class FormattingTests
     }
 
     [Fact]
-    public void TimeKeepsHoursAndMinutesAndDropsWholeDays()
+    public void TimeKeepsHoursAndMinutesAndCountsWholeDaysAsHours()
     {
         Assert.Equal("01h 02m 05s", _Cn.TransformFloatIntoTime(3725f, true, true));
         Assert.Equal("1h 2m ", _Cn.TransformFloatIntoTime(3725f));
-        Assert.Equal("1h 0m ", _Cn.TransformFloatIntoTime(90000f));
+        Assert.Equal("25h 0m ", _Cn.TransformFloatIntoTime(90000f));
     }
 
     [Fact]
