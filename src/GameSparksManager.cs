@@ -88,7 +88,7 @@ public class GameSparksManager : MonoBehaviour, INetwork
                 // A registration error with NewPlayer false means the user name is already taken,
                 // so the same credentials are retried as a login. Any other registration error is
                 // only logged, and neither callback runs.
-                if (!regResp.NewPlayer.Value)
+                if (regResp.NewPlayer == false)
                 {
                     Debug.LogWarning("GSM| Existing User, Switching to Authentication");
                     new AuthenticationRequest()
@@ -177,6 +177,10 @@ public class GameSparksManager : MonoBehaviour, INetwork
                 {
                     Debug.LogError("GSM| MatchMaking Error: Returned Skill level is null.");
                 }
+            }
+            else
+            {
+                Debug.LogError("GSM| MatchMaking Error \n" + responseSkill.Errors.JSON);
             }
         });
     }
