@@ -31,8 +31,12 @@ public class GondelStation : MonoBehaviour
 
         this.cr = new LTSpline(pathArray);
 
-        // This subscribes on every enable and never unsubscribes.
         GameManager.instance.OnPauseGame += GamePaused;
+    }
+
+    private void OnDisable()
+    {
+        GameManager.instance.OnPauseGame -= GamePaused;
     }
 
     private void Start()

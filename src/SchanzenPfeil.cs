@@ -11,6 +11,11 @@ public class SchanzenPfeil : MonoBehaviour
         aMaterial = GetComponent<Renderer>().material;
     }
 
+    private void OnDestroy()
+    {
+        Destroy(aMaterial);
+    }
+
     private void Update()
     {
         offset -= speed * Time.deltaTime;
