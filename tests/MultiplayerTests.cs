@@ -50,6 +50,15 @@ public class MultiplayerTests : GameTest
 
     static object Instance(GameSession game, string type) { return Get(null, "instance", game.Type(type)); }
 
+    // The appearance rules of the online lanes (the multiplayer manager's prefabs).
+    static IEnumerable<dynamic> OnlineLaneRules(GameSession game)
+    {
+        object manager = ((dynamic)Get(Instance(game, "_App"), "multiplayerContent"))
+            .GetComponent(game.Type("InfiniteRunner.InfiniteGenerator.InfiniteObjectManager_Multiplayer"));
+        foreach (dynamic lane in (Array)Get(manager, "platforms"))
+            yield return lane.GetComponent(game.Type("InfiniteRunner.InfiniteGenerator.AppearanceRules"));
+    }
+
     static bool Connected(GameSession game)
     {
         object gsm = Instance(game, "GameSparksManager");
@@ -110,6 +119,24 @@ public class MultiplayerTests : GameTest
             Assert.Contains("== InGame ==\n  textScore \"1\"", game.Do("screen"));
             // Its rider had a power-up manager too; this rider's keeps running the power-ups.
             Assert.Same(Instance(game, "InfiniteRunner.Player.PlayerController"), Get(Instance(game, "InfiniteRunner.Player.PowerUpManager"), "thisPlayer"));
+        }
+    }
+
+    // The online lanes' rules allow none past 600 m: the manager's track ends there with the finish (the error
+    // screen flashes up), and the race starts on it.
+    [Fact]
+    public void ATrackWithNoLaneLeftToDrawEndsWithTheFinishThere()
+    {
+        using (var game = Start(Save, 1))
+        {
+            foreach (dynamic rules in OnlineLaneRules(game)) rules.maxDistance = 600f;
+            game.Do("tap Multiplayer");
+            var start = System.Threading.Tasks.Task.Run(() => Until(game, "== InGame ==", 8f));
+            Assert.True(start.Wait(TimeSpan.FromSeconds(10)), "the track is still being built");
+            var track = ((IList)Get(Instance(game, "InfiniteRunner.InfiniteGenerator.InfiniteObjectGenerator"), "sync_TrackList")).Cast<int>().ToList();
+            Assert.Equal(12, track.Count);
+            Assert.Equal(0, track[10]);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(game.Log.ToString(), "Unable to spawn platform"));
         }
     }
 

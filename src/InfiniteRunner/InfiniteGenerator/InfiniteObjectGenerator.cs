@@ -270,8 +270,14 @@ namespace InfiniteRunner.InfiniteGenerator
 
             while (gameplayObject == null || sync_TrackList.Count/2 < 32)
             {
-                gameplayObject = BuildPlatform(gameplayObject, false);
+                GameplayObject nextObject = BuildPlatform(gameplayObject, false);
 
+                // No platform can be spawned (an error is shown): the finish follows the last one built.
+                if (nextObject == null)
+                {
+                    break;
+                }
+                gameplayObject = nextObject;
             }
 
             gameplayObject = BuildPlatform(gameplayObject, false, 0, 0);
