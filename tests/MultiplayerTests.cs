@@ -140,6 +140,29 @@ public class MultiplayerTests : GameTest
         }
     }
 
+    // The race's pieces are copies, destroyed when the race is left: a moving obstacle and its sound leave the game's
+    // pause, death and revive events with them (left there, the next pause would reach a destroyed sound).
+    [Fact]
+    public void ARaceLeftTakesItsDestroyedPiecesOffTheGamesEvents()
+    {
+        using (var game = Start(Save, 1))
+        {
+            // Past the start only the snow groomer's lane is drawn: it comes at the rider with its sound.
+            foreach (dynamic rules in OnlineLaneRules(game))
+                if (rules.name != "Lane_SnowGroomer") rules.maxDistance = 0f;
+            game.Do("tap Multiplayer");
+            Until(game, "== InGame ==", 8f);
+            game.Do("wait 3");
+            game.Do("tap Pause");
+            game.Do("tap MainMenuFromGame");
+            Until(game, "== MainMenu ==", 4f);
+            object manager = Instance(game, "InfiniteRunner.Game.GameManager");
+            foreach (string e in new[] { "OnPauseGame", "OnPlayerDeath", "OnPlayerRevive" })
+                Assert.All(((Delegate)Get(manager, e))?.GetInvocationList() ?? new Delegate[0],
+                    d => Assert.False((dynamic)d.Target == null, e + ": " + d.Method.DeclaringType.Name));
+        }
+    }
+
     [Fact]
     public void BackFromTheLobbyLeavesTheSession()
     {

@@ -46,6 +46,11 @@ namespace InfiniteRunner.InfiniteObjects
             Game.GameManager.instance.OnPauseGame += GamePaused;
         }
 
+        void OnDestroy()
+        {
+            Game.GameManager.instance.OnPauseGame -= GamePaused;
+        }
+
         void OnEnable()
         {
             // chance is the probability in 0..1 that this object animates at all each time it is

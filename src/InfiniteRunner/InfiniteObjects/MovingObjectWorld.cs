@@ -66,6 +66,12 @@ namespace InfiniteRunner.InfiniteObjects
             transform.localPosition = startPosition;
         }
 
+        private void OnDestroy()
+        {
+            GameManager.instance.OnPauseGame -= GamePaused;
+            GameManager.instance.OnPlayerDeath -= OnPlayerDeath;
+        }
+
         private IEnumerator CheckForRange()
         {
             while (moving == false)

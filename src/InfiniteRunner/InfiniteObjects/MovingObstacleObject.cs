@@ -104,6 +104,13 @@ namespace InfiniteRunner.InfiniteObjects
             moving = false;
         }
 
+        void OnDestroy()
+        {
+            gameManager.OnPauseGame -= GamePaused;
+            gameManager.OnPlayerDeath -= OnPlayerDeath;
+            gameManager.OnPlayerRevive -= OnPlayerRevive;
+        }
+
         /// <summary>
         /// Polls every 0.1 seconds rather than every frame; ends as soon as movement starts.
         /// </summary>

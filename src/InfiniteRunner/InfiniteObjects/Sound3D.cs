@@ -25,6 +25,11 @@ namespace InfiniteRunner.InfiniteObjects
             GameManager.instance.OnPauseGame += GamePaused;
         }
 
+        private void OnDestroy()
+        {
+            GameManager.instance.OnPauseGame -= GamePaused;
+        }
+
         public void PlaySound()
         {
             // With no AudioManager or AudioSource this does nothing.
