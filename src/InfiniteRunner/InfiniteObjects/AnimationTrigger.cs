@@ -103,7 +103,7 @@ namespace InfiniteRunner.InfiniteObjects
             Vector3 otherPos = Player.PlayerController.instance.transform.position;
 
             // Online, the distance is measured from the first player's position instead.
-            if (Game.GameManager.network.IsOnline)
+            if (Game.GameManager.network != null && Game.GameManager.network.IsOnline)
             {
                 otherPos = Game.GameManager.instance.GetFirstPlayerPos();
             }

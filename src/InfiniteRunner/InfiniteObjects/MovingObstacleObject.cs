@@ -27,6 +27,7 @@ namespace InfiniteRunner.InfiniteObjects
         private bool moving;
         private bool movingBeforeEvent;
         private bool _canCollideWithPlayer;
+        private bool armed;
 
         private PlayerController playerController;
         private GameManager gameManager;
@@ -69,14 +70,16 @@ namespace InfiniteRunner.InfiniteObjects
 			
             // Pooled objects can be enabled before a player exists; SetStartingPosition reads the
             // player, so it is skipped then.
-            if (PlayerController.instance == null)
+            playerController = PlayerController.instance;
+            if (playerController == null)
                 return;
 
             moving = false;
 
             // With chance below 1 the obstacle sometimes never arms, stays at its placed position
             // and never starts moving.
-            if (Random.value <= chance)
+            armed = Random.value <= chance;
+            if (armed)
             {
                 SetStartingPosition();
                 
@@ -137,7 +140,7 @@ namespace InfiniteRunner.InfiniteObjects
             var playerPos = playerController.transform.position;
             // Online, range is measured to the first player's position rather than the local
             // controller.
-            if (GameManager.network.IsOnline)
+            if (GameManager.network != null && GameManager.network.IsOnline)
                 playerPos = gameManager.GetFirstPlayerPos();
 
             if (_canCollideWithPlayer && Vector3.Magnitude(thisTransform.position - playerPos) < _startMoveDistance)
@@ -216,7 +219,7 @@ namespace InfiniteRunner.InfiniteObjects
 
         private void OnPlayerRevive()
         {
-            if (isActiveAndEnabled)
+            if (isActiveAndEnabled && armed)
             {
                 _canCollideWithPlayer = true;
                 SetStartingPosition();
