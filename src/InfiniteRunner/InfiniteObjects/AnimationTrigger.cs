@@ -27,6 +27,11 @@ namespace InfiniteRunner.InfiniteObjects
 
         void Awake()
         {
+            // Saved once in Awake, before any disable, and restored on every disable, so a pooled
+            // object returns to its placed pose.
+            startRotationLocal = transform.localEulerAngles;
+            startPositionLocal = transform.localPosition;
+
             m_Animator = GetComponent<Animator>();
 
             if (playSound3D)
@@ -37,11 +42,6 @@ namespace InfiniteRunner.InfiniteObjects
 
         void Start()
         {
-            // Saved once in Start and restored on every disable, so a pooled object returns to its
-            // placed pose.
-            startRotationLocal = transform.localEulerAngles;
-            startPositionLocal = transform.localPosition;
-
             // Subscribed once in Start.
             Game.GameManager.instance.OnPauseGame += GamePaused;
         }

@@ -39,13 +39,12 @@ namespace InfiniteRunner.InfiniteObjects
 
         private void OnEnable()
         {
-            // Without a player the component turns itself off. It tries again on the next enable.
+            // Without a player this enable is skipped. It tries again on the next enable.
             if (playerController == null)
             {
                 playerController = PlayerController.instance;
                 if (playerController == null)
                 {
-                    enabled = false;
                     return;
                 }
             }

@@ -25,7 +25,8 @@ namespace InfiniteRunner.InfiniteObjects
                 PlayerController pc = other.transform.GetComponent<PlayerController>();
                 
                 // The power-up is activated for any player on the layer, before the owner check.
-                pc.ActivatePowerUp(powerUpType, true);
+                if (pc != null)
+                    pc.ActivatePowerUp(powerUpType, true);
                 
                 if (pc != null && pc.IsOwner)
                 {

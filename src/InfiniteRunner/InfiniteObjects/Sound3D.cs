@@ -59,6 +59,8 @@ namespace InfiniteRunner.InfiniteObjects
 
         private void GamePaused(bool paused)
         {
+            if (audioSource == null) return;
+
             if (paused)
                 audioSource.Pause();
             else
