@@ -27,6 +27,11 @@ namespace InfiniteRunner.InfiniteObjects
 
         void Awake()
         {
+            // Saved once in Awake, before any disable, and restored on every disable, so a pooled
+            // object returns to its placed pose.
+            startRotationLocal = transform.localEulerAngles;
+            startPositionLocal = transform.localPosition;
+
             m_Animator = GetComponent<Animator>();
 
             if (playSound3D)
@@ -37,13 +42,13 @@ namespace InfiniteRunner.InfiniteObjects
 
         void Start()
         {
-            // Saved once in Start and restored on every disable, so a pooled object returns to its
-            // placed pose.
-            startRotationLocal = transform.localEulerAngles;
-            startPositionLocal = transform.localPosition;
-
             // Subscribed once in Start.
             Game.GameManager.instance.OnPauseGame += GamePaused;
+        }
+
+        void OnDestroy()
+        {
+            Game.GameManager.instance.OnPauseGame -= GamePaused;
         }
 
         void OnEnable()
@@ -98,7 +103,7 @@ namespace InfiniteRunner.InfiniteObjects
             Vector3 otherPos = Player.PlayerController.instance.transform.position;
 
             // Online, the distance is measured from the first player's position instead.
-            if (Game.GameManager.network.IsOnline)
+            if (Game.GameManager.network != null && Game.GameManager.network.IsOnline)
             {
                 otherPos = Game.GameManager.instance.GetFirstPlayerPos();
             }

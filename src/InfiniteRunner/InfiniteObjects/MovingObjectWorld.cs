@@ -39,13 +39,12 @@ namespace InfiniteRunner.InfiniteObjects
 
         private void OnEnable()
         {
-            // Without a player the component turns itself off. It tries again on the next enable.
+            // Without a player this enable is skipped. It tries again on the next enable.
             if (playerController == null)
             {
                 playerController = PlayerController.instance;
                 if (playerController == null)
                 {
-                    enabled = false;
                     return;
                 }
             }
@@ -64,6 +63,12 @@ namespace InfiniteRunner.InfiniteObjects
         private void OnDisable()
         {
             transform.localPosition = startPosition;
+        }
+
+        private void OnDestroy()
+        {
+            GameManager.instance.OnPauseGame -= GamePaused;
+            GameManager.instance.OnPlayerDeath -= OnPlayerDeath;
         }
 
         private IEnumerator CheckForRange()

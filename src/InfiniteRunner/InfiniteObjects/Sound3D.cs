@@ -25,6 +25,11 @@ namespace InfiniteRunner.InfiniteObjects
             GameManager.instance.OnPauseGame += GamePaused;
         }
 
+        private void OnDestroy()
+        {
+            GameManager.instance.OnPauseGame -= GamePaused;
+        }
+
         public void PlaySound()
         {
             // With no AudioManager or AudioSource this does nothing.
@@ -54,6 +59,8 @@ namespace InfiniteRunner.InfiniteObjects
 
         private void GamePaused(bool paused)
         {
+            if (audioSource == null) return;
+
             if (paused)
                 audioSource.Pause();
             else
