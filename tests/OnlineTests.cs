@@ -143,13 +143,13 @@ public class OnlineTests : GameTest
     public void AnotherPlayersPlayAccountIsRestoredOnlyWhenAccepted()
     {
         ServerKnows(Account("alice", "Alice", play: "alice@play", coins: 1500, skipasses: 42,
-            stats: new Dictionary<string, string> { ["highScore"] = "12345", ["totalSkiPassesCollected"] = "77" }, achievements: "RampDropToGrind"));
+            stats: new Dictionary<string, string> { ["highScore"] = "12345", ["totalSkiPassesCollected"] = "77", ["character_Anuk"] = "3" }, achievements: "RampDropToGrind"));
         // This device's own player first names itself Bob and plays a run (its progress is newer than Alice's).
         using (var game = new GameSession(Save, "--device", Phone, "--play", "alice@play", "--seed", "1"))
             foreach (string action in new[] { "type OnInputValueChanged Bob", "tap SetName", "tap ShowMenu", "tap OpenSettings", "tap OnTutorialChange",
                 "tap GoBackSettings", "tap StartGame", "wait 29", "quit" })
                 game.Do(action);
-        using (var game = new GameSession(Save, "--device", Phone, "--play", "alice@play"))
+        using (var game = new GameSession(Save, "--device", Phone, "--play", "alice@play", "--seed", "1"))
         {
             string me = (string)game.Pref("prefs_UserId");
             Assert.Equal(1, game.Pref("stats_PlayCount"));
@@ -186,6 +186,14 @@ public class OnlineTests : GameTest
             Assert.Equal(1, game.Pref("Ach_RampDropToGrind"));
             Assert.Contains("\"deviceIds\":[\"" + Phone + "\"],\"playAccount\":\"alice@play\"", Flat(game.Store));
             Assert.Contains("\"displayName\":\"Alice\"", Flat(game.Store));
+
+            // Her favourite is her own; a run then counts once for Joey, not on top of Bob's run.
+            game.Do("tap GoBackSettings");
+            game.Do("tap ShowPlayerProfile");
+            Assert.Contains("favoriteCharacter \"Anuk\"", game.Do("screen"));
+            foreach (string action in new[] { "tap HidePlayerProfile", "tap ShowMenu", "tap StartGame", "wait 29" })
+                game.Do(action);
+            Assert.Equal(1, game.Pref("stats_Character_Joey"));
         }
     }
 }

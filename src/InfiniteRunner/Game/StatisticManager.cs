@@ -169,7 +169,8 @@ namespace InfiniteRunner.Game
 
         private void Start()
         {
-            // Counts are read once here, and IncrementCharacterStats then works from this copy.
+            // Counts are read here and again before each use, so a reset or a restored account is
+            // seen.
             characterUsage = new Dictionary<CharName, int>()
             {
                 {CharName.Joey, stats_Character_Joey},
@@ -191,11 +192,11 @@ namespace InfiniteRunner.Game
 
         /// <summary>
         /// The key is built from the enum name, so each CharName needs a matching stats_Character_
-        /// entry. A name missing from the dictionary throws KeyNotFoundException, and a call before
-        /// Start throws NullReferenceException.
+        /// entry. A name missing from the dictionary throws KeyNotFoundException.
         /// </summary>
         public void IncrementCharacterStats(CharName charName)
         {
+            Start();
             characterUsage[charName]++;
             PlayerPrefs.SetInt("stats_Character_" + charName, characterUsage[charName]);
         }
@@ -206,6 +207,7 @@ namespace InfiniteRunner.Game
         /// </summary>
         public string GetFavoriteCharacter()
         {
+            Start();
             return characterUsage.FirstOrDefault(x => x.Value.Equals(characterUsage.Values.Max())).Key.ToString();
         }
 
