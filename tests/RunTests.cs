@@ -519,9 +519,14 @@ public class RunTests : GameTest
             Assert.Contains("\"lastScore\": \"" + score + "\"", store);
 
             // Replayed and ended from pause below the best: the results without the best's screen;
-            // the leaderboard keeps the best, nothing more is submitted to it.
+            // the leaderboard keeps the best, nothing more is submitted to it. The replay's ride in
+            // its lane counts for Stay in Track from its start (its 750 m cut to 40 m here).
+            object rider = Rider(game);
+            var limits = (IDictionary)rider.GetType().GetField("achConsDict", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rider);
+            limits[Enum.Parse(game.Type("InfiniteRunner.Player.PlayerController+AchCons"), "stayInTrack_distance")] = 40;
             Assert.StartsWith("== Countdown ==", Play(game, "tap ReplayFromGameOver"));
-            string second = Play(game, "wait 8", "tap Pause", "tap EndGameFromPause", "wait 0.5");
+            Assert.Contains("Toast: textNotification \"Stay in Track completed!\"", Play(game, "wait 8"));
+            string second = Play(game, "tap Pause", "tap EndGameFromPause", "wait 0.5");
             Assert.StartsWith("== GameOver ==", second);
             int lower = Number(second, "gameOverScoreText");
             Assert.InRange(lower, 1, score - 1);

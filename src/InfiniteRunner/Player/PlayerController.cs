@@ -410,6 +410,7 @@ namespace InfiniteRunner.Player
                 // = 2.
                 NextHorizontalPosition = (int)CurrentSlotPosition * 2f;
                 TotalMoveDistance = 0f;
+                achDict[AchVars.distance_tempSlotChange] = 0;
                 TotalMoveDistReference_Normal = 0f;
                 TotalMoveDistReference_Unscaled = 0f;
                 // Goes through the property, so on an online owner this also sends a move RPC.
