@@ -22,11 +22,11 @@ public class IndependentUpdate : MonoBehaviour {
     public static int frameCounter{get;private set;}
 
     /// <summary>
-    /// Scales the animator so that animations keep the 50-per-second pace. With a target framerate
-    /// of 25 the speed is 2, and with 100 it is 0.5.
+    /// The logic keeps 50 steps per second of game time, the time animators run on, so they keep
+    /// its pace at their normal speed whatever the framerate.
     /// </summary>
     protected void SetAnimatorSpeed(Animator animator) {
-        animator.speed = 50f / (float)Application.targetFrameRate;
+        animator.speed = 1f;
     }
 
 	// Use this for initialization
@@ -40,11 +40,13 @@ public class IndependentUpdate : MonoBehaviour {
     }
 
     IEnumerator IndipendentUpdateCall() {
+        float nextStep = Time.time;
         while(true) {
-            // Waits one target frame between logic steps. With a target of 50 fps that is 0.02 s
-            // per call.
-            yield return new WaitForSeconds(1f/(float)Application.targetFrameRate);       
-            IndependentUpdateLogic();   
+            // One logic step per 0.02 s of game time, several in a longer frame and none in a
+            // shorter one, so the logic runs 50 times per second at any framerate.
+            yield return null;
+            for(; nextStep <= Time.time; nextStep += 0.02f)
+                IndependentUpdateLogic();   
         }
     }
     /// <summary> override this one instead of Update </summary>
