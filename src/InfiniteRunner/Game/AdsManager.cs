@@ -131,6 +131,7 @@ namespace InfiniteRunner.Game
         public void HandleRewardBasedVideoLoaded(object sender, EventArgs args)
         {
             MonoBehaviour.print("HandleRewardBasedVideoLoaded event received");
+            failedToLoad = 0;
         }
 
         public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
@@ -138,7 +139,7 @@ namespace InfiniteRunner.Game
             MonoBehaviour.print(
                 "Rewarded video ad failed to load: " + args.Message);
 
-            if (failedToLoad < 3) //try reloading 3 times if failed
+            if (failedToLoad < 3) //try reloading 3 times in a row if failed
             {
                 RequestRewardBasedVideo();
                 failedToLoad++;
