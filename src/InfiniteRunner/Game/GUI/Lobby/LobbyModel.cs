@@ -10,6 +10,8 @@ namespace InfiniteRunner.Game.GUI.Lobby
 
         public void CreateCharacter(CharName charName, BoardName boardName)
         {
+            // Any previous character in this slot is destroyed first, so a slot holds at most one.
+            Deactivate();
             // Enum values index these collections, so their orders must match.
             GameObject thing = Characters.instance.prefabsShop[(int)charName];
             lobbyChar = GameObject.Instantiate(thing, transform);
