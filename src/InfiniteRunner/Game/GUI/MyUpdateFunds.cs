@@ -47,11 +47,13 @@ namespace InfiniteRunner.Game.GUI
 
         IEnumerator UpdateValueRoutine(string s)
         {
+            // The target is kept before counting, so a count stopped by the next update leaves it.
+            int from = curValue;
+            curValue = DBManager.GetFunds(currency);
             if (gameObject.activeInHierarchy)
             {
-                yield return routine = StartCoroutine(TextCountSmooth.CountTo(label, curValue, DBManager.GetFunds(currency), duration));
+                yield return routine = StartCoroutine(TextCountSmooth.CountTo(label, from, curValue, duration));
             }
-            curValue = DBManager.GetFunds(currency);
         }
     }
 }
