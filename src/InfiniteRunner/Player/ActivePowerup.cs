@@ -60,6 +60,7 @@ namespace InfiniteRunner.Player
             // Resets the remaining time to the full length rather than adding to it, e.g. 2s left
             // on a 10s powerup becomes 10s.
             coroutineDate.duration = DataManager.instance.GetPowerUpLength(type);
+            endingSoon = false;
             if (coroutine != null)
             {
                 PowerUpManager.instance.StopCoroutine(coroutine);
