@@ -49,6 +49,13 @@ namespace InfiniteRunner.Player
             gameManager.OnPauseGame -= GamePaused;
         }
 
+        // Re-enabled after Start: the pause handler OnDisable removed is added again.
+        private void OnEnable()
+        {
+            if (gameManager != null)
+                gameManager.OnPauseGame += GamePaused;
+        }
+
         public bool IsPowerUpActive(PowerUpTypes powerUpType)
         {
             foreach (ActivePowerup ap in powerupPool)
