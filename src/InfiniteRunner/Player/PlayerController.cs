@@ -925,10 +925,10 @@ namespace InfiniteRunner.Player
         private void setSnowEffects(bool state) {
             wasOnSnow = state;
             if(wasOnSnow == false) {
-                audioManager.StopSoundEffect(SoundEffects.Ride);
+                if(IsOwner) audioManager.StopSoundEffect(SoundEffects.Ride);
             }
             else if(wasOnSnow == true) {
-                audioManager.PlaySoundEffect(SoundEffects.Ride);
+                if(IsOwner) audioManager.PlaySoundEffect(SoundEffects.Ride);
             }
 
             // Toggle Particle Effects while Riding
