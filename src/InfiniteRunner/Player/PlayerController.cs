@@ -410,6 +410,7 @@ namespace InfiniteRunner.Player
                 // = 2.
                 NextHorizontalPosition = (int)CurrentSlotPosition * 2f;
                 TotalMoveDistance = 0f;
+                achDict[AchVars.distance_tempSlotChange] = 0;
                 TotalMoveDistReference_Normal = 0f;
                 TotalMoveDistReference_Unscaled = 0f;
                 // Goes through the property, so on an online owner this also sends a move RPC.
@@ -924,10 +925,10 @@ namespace InfiniteRunner.Player
         private void setSnowEffects(bool state) {
             wasOnSnow = state;
             if(wasOnSnow == false) {
-                audioManager.StopSoundEffect(SoundEffects.Ride);
+                if(IsOwner) audioManager.StopSoundEffect(SoundEffects.Ride);
             }
             else if(wasOnSnow == true) {
-                audioManager.PlaySoundEffect(SoundEffects.Ride);
+                if(IsOwner) audioManager.PlaySoundEffect(SoundEffects.Ride);
             }
 
             // Toggle Particle Effects while Riding
