@@ -271,15 +271,13 @@ namespace InfiniteRunner.Game
 
 		public Achievement GetDailyMission()
 		{
-			IEnumerable<Achievement> dailyMissionsNotCompleted = AchievementsList.Where(i =>
+			IEnumerable<Achievement> dailyMissions = AchievementsList.Where(i =>
 			{
 				return i.is_daily == true;
 			});
 			// Picks a random daily mission. If no entry has is_daily set, Count is zero and the
 			// modulo throws.
-			Achievement todaysMission = dailyMissionsNotCompleted.ElementAtOrDefault(new System.Random().Next() % dailyMissionsNotCompleted.Count());
-
-			return todaysMission;
+			return dailyMissions.ElementAtOrDefault(new System.Random().Next() % dailyMissions.Count());
 		}
 
 		public void ResetAchievementsLocally()
@@ -321,10 +319,10 @@ namespace InfiniteRunner.Game
 				}
 				else if (a.GetEnumTitle().Equals(AchievementTitle.EarlyBird))
 				{
-					System.Array res = (System.Enum.GetValues(typeof(CharName)));
+					System.Array charNames = System.Enum.GetValues(typeof(CharName));
 					List<string> charkeyList = DBManager.GetAllPurchased(false);
-					int c = 0;
-					foreach (CharName name in res)
+					int ownedCount = 0;
+					foreach (CharName name in charNames)
 					{
 						string id = "CHARACTER_" + name.ToString().ToUpper();
 						if (charkeyList.Contains(id))
@@ -333,11 +331,11 @@ namespace InfiniteRunner.Game
 							// is left out of the count; quantity is one less than the enum length
 							// for the same reason.
 							if (!name.Equals(CharName.MaxValue))
-								c++;
+								ownedCount++;
 						}
 					}
-					a.quantity = res.Length - 1;
-					a.progress = c;
+					a.quantity = charNames.Length - 1;
+					a.progress = ownedCount;
 				}
 
 				AchievementTitle at = (AchievementTitle)System.Enum.Parse(typeof(AchievementTitle), a.enum_title);
