@@ -80,10 +80,10 @@ namespace InfiniteRunner.Game
             return rewardBasedVideo.IsLoaded();
         }
 
-        public void ShowAd(bool r = false)
+        public void ShowAd(bool forRevive = false)
         {
             var audioManager = AudioManager.instance;
-            revive = r;
+            revive = forRevive;
 
             if (rewardBasedVideo.IsLoaded())
             {

@@ -153,8 +153,8 @@ namespace InfiniteRunner.Game {
       return isNewDay;
     }
 
-    public void SetRewardedVideoShownThisRun(bool b) {
-      prefs_WatchedRewardedVideoThisRun = b;
+    public void SetRewardedVideoShownThisRun(bool shown) {
+      prefs_WatchedRewardedVideoThisRun = shown;
     }
 
     public bool GetRewardedVideoShownThisRun() {
@@ -184,12 +184,12 @@ namespace InfiniteRunner.Game {
     }
 
     public void SetBoardMultiplier(BoardName boardName) {
-      IAPObject _tBoardSelect = IAPManager.GetIAPObject("BOARD_" + boardName.ToString().ToUpper());
-      var _tboardMult = 0;
-      if (_tBoardSelect != null) {
-        var _tmpValue = 0;
-        if (int.TryParse(_tBoardSelect.description, out _tmpValue)) {
-          _tboardMult = _tmpValue;
+      IAPObject boardItem = IAPManager.GetIAPObject("BOARD_" + boardName.ToString().ToUpper());
+      var boardValue = 0;
+      if (boardItem != null) {
+        var parsedValue = 0;
+        if (int.TryParse(boardItem.description, out parsedValue)) {
+          boardValue = parsedValue;
         }
         else {
           Debug.LogError("BOARD SPEED NOT CORRECTLY SET");
@@ -206,7 +206,7 @@ namespace InfiniteRunner.Game {
           ? 0
           : (_Cn.debug_useMaxSpeed)
               ? 50000
-              : (_tboardMult - 1) * 1000;
+              : (boardValue - 1) * 1000;
       print("StartingDist " + StartingDist);
 
       scoreMultGame = 1 + (StartingDist / 1000);
@@ -238,9 +238,7 @@ namespace InfiniteRunner.Game {
       //check currrent score mult and add to score variable
       var multiplier = GetScoreMultiplier(true);
       score += amount * multiplier;
-      var _score = (int) score;
-
-      CanvasLogicInGame.instance.SetScore(_score);
+      CanvasLogicInGame.instance.SetScore((int) score);
       CanvasLogicInGame.instance.SetScoreMultiplier(multiplier);
 
       if (totalAmountWithoutMult >= achConsDict[AchCons.howLongCanThisGoOn_distance]) {
@@ -429,8 +427,7 @@ namespace InfiniteRunner.Game {
       statisticManager.stats_CoinsCollected += GetLevelCoins(Currencies.coins);
       statisticManager.stats_SkiPassesCollected += GetLevelCoins(Currencies.skipass);
       statisticManager.stats_TotalTravelled += (long) GetDistance();
-      var charname = Characters.instance.SelectedCharacter;
-      statisticManager.IncrementCharacterStats(charname);
+      statisticManager.IncrementCharacterStats(Characters.instance.SelectedCharacter);
       if (GetScore() > 0) {
         if (GetScore() > statisticManager.stats_HighScore) {
           statisticManager.stats_HighScore = (long) GetScore();
