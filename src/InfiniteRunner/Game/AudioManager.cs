@@ -542,7 +542,7 @@ namespace InfiniteRunner.Game
         /// </summary>
         private IEnumerator FadeMaster(AudioSource audio, float startVolume, float targetVolume, float duration, float delay, bool ignoreTimestep = true)
         {
-            float delta = (targetVolume - startVolume) / (float)duration;
+            float delta = (targetVolume - startVolume) / duration;
             audio.volume = startVolume;
 
             if (delay > 0)

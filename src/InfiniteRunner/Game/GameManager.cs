@@ -731,9 +731,9 @@ namespace InfiniteRunner.Game
 
         public Vector3 GetFirstPlayerPos()
         {
-            var player = AllPlayer.Values.OrderByDescending(x => x.transform.position.z);
+            var orderedPlayers = AllPlayer.Values.OrderByDescending(x => x.transform.position.z);
             // First() throws if AllPlayer is empty.
-            return player.First().transform.position;
+            return orderedPlayers.First().transform.position;
         }
         #endregion
 
@@ -745,10 +745,10 @@ namespace InfiniteRunner.Game
         public void UpdateCharModelAndBoard()
         {
             // update just menu
-            CharManager cmM = menuPlayer.GetComponent<CharManager>();
-            cmM.AttachCharModelToContainer(false, (int)characters.SelectedCharacter);
-            cmM.AttachBoardModelToContainer((int)boards.SelectedBoard);
-            menuPlayerAnim = cmM.GetActiveCharModel().GetComponent<Animator>();
+            CharManager menuCharManager = menuPlayer.GetComponent<CharManager>();
+            menuCharManager.AttachCharModelToContainer(false, (int)characters.SelectedCharacter);
+            menuCharManager.AttachBoardModelToContainer((int)boards.SelectedBoard);
+            menuPlayerAnim = menuCharManager.GetActiveCharModel().GetComponent<Animator>();
 
             // update directly playerController
             playerController.charManager.AttachCharModelToContainer(true, (int)characters.SelectedCharacter);

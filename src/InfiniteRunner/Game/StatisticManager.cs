@@ -253,8 +253,7 @@ namespace InfiniteRunner.Game
                 playerStats.Add(attribute, stat);
             }
 
-            GSRequestData data = new GSRequestData(GSJson.To(playerStats));
-            return data;
+            return new GSRequestData(GSJson.To(playerStats));
         }
 
         /// <summary>
