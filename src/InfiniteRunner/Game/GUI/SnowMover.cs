@@ -22,9 +22,9 @@ namespace InfiniteRunner.Game.GUI
 			{
 				transform.localPosition = new Vector3(0, transform.localPosition.y, transform.localPosition.z);
 				
-				var team = snowPileMirrored.transform.position;
+				var mirroredPosition = snowPileMirrored.transform.position;
 				snowPileMirrored.transform.position = snowPile.transform.position;
-				snowPile.transform.position = team;
+				snowPile.transform.position = mirroredPosition;
 			}
 
 		}

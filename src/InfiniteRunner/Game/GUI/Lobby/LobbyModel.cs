@@ -13,8 +13,8 @@ namespace InfiniteRunner.Game.GUI.Lobby
             // Any previous character in this slot is destroyed first, so a slot holds at most one.
             Deactivate();
             // Enum values index these collections, so their orders must match.
-            GameObject thing = Characters.instance.prefabsShop[(int)charName];
-            lobbyChar = GameObject.Instantiate(thing, transform);
+            GameObject prefab = Characters.instance.prefabsShop[(int)charName];
+            lobbyChar = GameObject.Instantiate(prefab, transform);
             lobbyChar.SetActive(false);
             // Moves the whole hierarchy, not just the root, onto the 3D GUI layer.
             TransformExtensions.ChangeLayersRecursively(lobbyChar.transform, _Cn.layer_3DGUI);
