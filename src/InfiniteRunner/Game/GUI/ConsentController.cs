@@ -199,10 +199,9 @@ namespace InfiniteRunner.Game.GUI
             {
                 color1 = green_1;
                 color2 = green_2;
-                Color color3 = green_3;
 
                 continueButtonShadow.gameObject.SetActive(true);
-                continueButtonShadow.color = color3;
+                continueButtonShadow.color = green_3;
                 continueButtonUIGradient.m_middlePoint = 0.5f;
             }
             else

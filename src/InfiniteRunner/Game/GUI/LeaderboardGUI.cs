@@ -83,7 +83,7 @@ namespace InfiniteRunner.Game.GUI
 
 				// int.Parse throws if SCORE is not a whole number within int range, and the list
 				// is then not built.
-				_data.Add(new LeaderboardCellData(){rankText = entry.Rank.ToString() + ".", usernameText = entry.UserName, highscoreText = _Cn.BigNumberFormatted(int.Parse(entry.JSONData["SCORE"].ToString()), 1000000000)	, playerScore = true});	
+				_data.Add(new LeaderboardCellData(){rankText = entry.Rank.ToString() + ".", usernameText = entry.UserName, highscoreText = _Cn.BigNumberFormatted(int.Parse(entry.JSONData["SCORE"].ToString()), _Cn.digits_10)	, playerScore = true});	
 
 				//Save the rank
 				rankOfPlayer = (long) entry.Rank;
@@ -97,7 +97,7 @@ namespace InfiniteRunner.Game.GUI
 			{
 				// If the player was not in Data, rankOfPlayer stays 0 and no row is highlighted
 				// unless one has rank 0.
-				_data.Add(new LeaderboardCellData(){rankText = entry.Rank.ToString() + ".", usernameText = entry.UserName, highscoreText = _Cn.BigNumberFormatted(int.Parse(entry.JSONData["SCORE"].ToString()), 1000000000)	, playerScore = (entry.Rank == rankOfPlayer) ? true : false});		
+				_data.Add(new LeaderboardCellData(){rankText = entry.Rank.ToString() + ".", usernameText = entry.UserName, highscoreText = _Cn.BigNumberFormatted(int.Parse(entry.JSONData["SCORE"].ToString()), _Cn.digits_10)	, playerScore = (entry.Rank == rankOfPlayer) ? true : false});		
 			}
 
 			//Load the list
@@ -119,7 +119,7 @@ namespace InfiniteRunner.Game.GUI
 			_data = new List<LeaderboardCellData>(){};
 			foreach(LeaderboardDataResponse._LeaderboardData entry in _resp.Data)
 			{
-				_data.Add(new LeaderboardCellData(){rankText = entry.Rank.ToString() + ".", usernameText = entry.UserName, highscoreText = _Cn.BigNumberFormatted(int.Parse(entry.JSONData["SCORE"].ToString()), 1000000000), playerScore = false});		
+				_data.Add(new LeaderboardCellData(){rankText = entry.Rank.ToString() + ".", usernameText = entry.UserName, highscoreText = _Cn.BigNumberFormatted(int.Parse(entry.JSONData["SCORE"].ToString()), _Cn.digits_10), playerScore = false});		
 			}
 
 			//Load the list
@@ -134,7 +134,7 @@ namespace InfiniteRunner.Game.GUI
 		
 		public float GetCellViewSize(EnhancedUI.EnhancedScroller.EnhancedScroller scroller, int dataIndex)
 		{
-			return (int) 250f;
+			return 250f;
 		}
 
 		public EnhancedUI.EnhancedScroller.EnhancedScrollerCellView GetCellView(EnhancedUI.EnhancedScroller.EnhancedScroller scroller, int dataIndex, int cellIndex)
