@@ -35,9 +35,8 @@ namespace InfiniteRunner.Game.GUI
 
             ShowCanvas(GUIState.MainMenu, true);
 
-            // Only MainMenu and the states from Countdown through index 13 are set here. Other
-            // canvases keep their scene activation.
-            for (int i = (int)GUIState.Countdown; i < 14; i++)
+            // MainMenu is shown and every later state, Countdown through NewHighscore, is hidden.
+            for (int i = (int)GUIState.Countdown; i < (int)GUIState.MaxGUIState; i++)
             {
                 ShowCanvas((GUIState)i, false);
             }
