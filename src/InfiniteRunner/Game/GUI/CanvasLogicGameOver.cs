@@ -46,14 +46,14 @@ namespace InfiniteRunner.Game.GUI
 				replayButton.SetActive(true);
 			}
 
-			gameOverTotalCoinsText.text = _Cn.BigNumberFormatted(DataManager.instance.GetTotalCoins(Currencies.coins), 10000);
-			gameOverTotalSkiPassesText.text = _Cn.BigNumberFormatted(DataManager.instance.GetTotalCoins(Currencies.skipass), 10000);
+			gameOverTotalCoinsText.text = _Cn.BigNumberFormatted(DataManager.instance.GetTotalCoins(Currencies.coins), _Cn.digits_5);
+			gameOverTotalSkiPassesText.text = _Cn.BigNumberFormatted(DataManager.instance.GetTotalCoins(Currencies.skipass), _Cn.digits_5);
 			// Score is cast to int before formatting, so fractions are dropped.
-			gameOverScoreText.text = _Cn.BigNumberFormatted((int)DataManager.instance.GetScore(), 1000000000);
+			gameOverScoreText.text = _Cn.BigNumberFormatted((int)DataManager.instance.GetScore(), _Cn.digits_10);
 			// The x is drawn smaller with a rich-text size tag, for example "x3".
 			gameOverMultiplierText.text = "<size=8>x</size>" + DataManager.instance.GetScoreMultiplier().ToString();
-			gameOverLevelCoinsText.text = _Cn.BigNumberFormatted(DataManager.instance.GetLevelCoins(Currencies.coins, false), 10000);
-			gameOverLevelSkipassesText.text = _Cn.BigNumberFormatted(DataManager.instance.GetLevelCoins(Currencies.skipass, true), 10000);
+			gameOverLevelCoinsText.text = _Cn.BigNumberFormatted(DataManager.instance.GetLevelCoins(Currencies.coins, false), _Cn.digits_5);
+			gameOverLevelSkipassesText.text = _Cn.BigNumberFormatted(DataManager.instance.GetLevelCoins(Currencies.skipass, true), _Cn.digits_5);
 		}
 	}
 }

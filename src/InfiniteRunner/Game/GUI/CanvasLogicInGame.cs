@@ -76,7 +76,7 @@ namespace InfiniteRunner.Game.GUI
 		/// <param name="score"> Score Int </param>
 		public void SetScore(int score)
 		{
-			textScore.text = _Cn.BigNumberFormatted(score, 10000);
+			textScore.text = _Cn.BigNumberFormatted(score, _Cn.digits_5);
 		}
 
 		/// <summary>
@@ -114,11 +114,11 @@ namespace InfiniteRunner.Game.GUI
 		{
 			if (primaryCoins)
 			{
-				textCoins.text = _Cn.BigNumberFormatted(coins, 10000);
+				textCoins.text = _Cn.BigNumberFormatted(coins, _Cn.digits_5);
 			}
 			else
 			{
-				textSecondaryCoins.text = _Cn.BigNumberFormatted(coins, 10000);
+				textSecondaryCoins.text = _Cn.BigNumberFormatted(coins, _Cn.digits_5);
 			}
 		}
 

@@ -39,7 +39,7 @@ namespace InfiniteRunner.Game.GUI
         public override void OnEnter()
         {
             //Ticket Counter Text
-            totalTicketsText.text = _Cn.BigNumberFormatted(DataManager.instance.GetTotalCoins(Currencies.skipass) + DataManager.instance.GetLevelCoins(Currencies.skipass, false), 100000, false);
+            totalTicketsText.text = _Cn.BigNumberFormatted(DataManager.instance.GetTotalCoins(Currencies.skipass) + DataManager.instance.GetLevelCoins(Currencies.skipass, false), _Cn.digits_6, false);
 
             //Sound Buttons
             audioMixedObj.SetActive(false);

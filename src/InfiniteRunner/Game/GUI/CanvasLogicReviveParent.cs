@@ -55,11 +55,11 @@ namespace InfiniteRunner.Game.GUI
         {
             instance = this;
             //Ticket Text
-            totalTicketsText.text = _Cn.BigNumberFormatted(DataManager.instance.GetTotalCoins(Currencies.skipass) + DataManager.instance.GetLevelCoins(Currencies.skipass, false), 100000, false);
+            totalTicketsText.text = _Cn.BigNumberFormatted(DataManager.instance.GetTotalCoins(Currencies.skipass) + DataManager.instance.GetLevelCoins(Currencies.skipass, false), _Cn.digits_6, false);
 
             //HUD Text
             scoreMultiplier.text = "<size=8>x</size>" + DataManager.instance.GetScoreMultiplier().ToString();
-            scoreText.text = _Cn.BigNumberFormatted((int)DataManager.instance.GetScore(), 10000, false);
+            scoreText.text = _Cn.BigNumberFormatted((int)DataManager.instance.GetScore(), _Cn.digits_5, false);
 
             //Default Buttons State
             secondOptionButton.SetActive(true);
