@@ -113,7 +113,7 @@ namespace InfiniteRunner.InfiniteGenerator
             }
             // Every call creates a new instance. localIndex must lie within the array for the
             // given type.
-            o = (Instantiate(list[localIndex].gameObject) as GameObject).GetComponent<GameplayObject>();
+            o = Instantiate(list[localIndex].gameObject).GetComponent<GameplayObject>();
 
             o.Init();
             AssignParent(o);
