@@ -97,8 +97,7 @@ namespace InfiniteRunner.InfiniteGenerator
 
             if (infiniteObjectPersistence != null)
             {
-                GameObject instance = Instantiate(infiniteObjectPersistence.gameObject);
-                return instance;
+                return Instantiate(infiniteObjectPersistence.gameObject);
             }
 
             return null;
@@ -146,8 +145,8 @@ namespace InfiniteRunner.InfiniteGenerator
                     {
                         objectsFromParent[k].EnableDestroyOnDeactivation();
 
-                        Transform obstacleParent = objectsFromParent[k].GetTransform().parent;
-                        GameplayObject gameplayObject = obstacleParent.GetComponent<GameplayObject>();
+                        Transform parentTransform = objectsFromParent[k].GetTransform().parent;
+                        GameplayObject gameplayObject = parentTransform.GetComponent<GameplayObject>();
 
                         if (gameplayObject != null)
                         {
@@ -156,8 +155,8 @@ namespace InfiniteRunner.InfiniteGenerator
 
                         if (!isScene)
                         {
-                            PlatformObject parentPlatform = (PlatformObject)objectsFromParent[k];
-                            CoinObject[] coins = parentPlatform.GetComponentsInChildren<CoinObject>();
+                            PlatformObject platform = (PlatformObject)objectsFromParent[k];
+                            CoinObject[] coins = platform.GetComponentsInChildren<CoinObject>();
                             for (int m = 0; m < coins.Length; m++)
                             {
                                 coins[m].EnableDestroyOnDeactivation();
@@ -268,7 +267,7 @@ namespace InfiniteRunner.InfiniteGenerator
 
             GameplayObject gameplayObject = infiniteObjectHistory.GetTopInfiniteObject(false);
 
-            while (gameplayObject == null || sync_TrackList.Count/2 < 32)
+            while (gameplayObject == null || sync_TrackList.Count/2 < _Cn.multiplayerTrackLength)
             {
                 GameplayObject nextObject = BuildPlatform(gameplayObject, false);
 
@@ -280,7 +279,7 @@ namespace InfiniteRunner.InfiniteGenerator
                 gameplayObject = nextObject;
             }
 
-            gameplayObject = BuildPlatform(gameplayObject, false, 0, 0);
+            gameplayObject = BuildPlatform(gameplayObject, false, _Cn.MP_FinishLineIndex, 0);
 
             return sync_TrackList;
         }
@@ -397,7 +396,7 @@ namespace InfiniteRunner.InfiniteGenerator
             float speedMultiplier = 1f;
             if (PlayerController.instance != null)
             {
-                speedMultiplier += PlayerController.instance.GetCurrentSpeedMultiplier0to1() * 0.4f;
+                speedMultiplier += PlayerController.instance.GetCurrentSpeedMultiplier0to1() * _Cn.platformStretchFactor;
             }
 
             float platformZSize = 90f * speedMultiplier;
@@ -426,10 +425,10 @@ namespace InfiniteRunner.InfiniteGenerator
 
             int objectIndex = infiniteObjectManager.LocalIndexToObjectIndex(localIndex, ObjectType.Platform);
 
-            InfiniteObject audioInfiniteObject = infiniteObjectHistory.ObjectSpawned(objectIndex, 0f, rotation.eulerAngles.y, ObjectType.Platform, platform);
-            if (audioInfiniteObject != null)
+            InfiniteObject previousTop = infiniteObjectHistory.ObjectSpawned(objectIndex, 0f, rotation.eulerAngles.y, ObjectType.Platform, platform);
+            if (previousTop != null)
             {
-                audioInfiniteObject.SetInfiniteObjectParent(platform);
+                previousTop.SetInfiniteObjectParent(platform);
             }
             else
             {
@@ -532,11 +531,11 @@ namespace InfiniteRunner.InfiniteGenerator
 
         public int GetPlatformForPosZ(float posZ)
         {
-            float speedMulitplier = 1f + (PlayerController.instance.GetCurrentSpeedMultiplier0to1() * 0.4f);
+            float speedMultiplier = 1f + (PlayerController.instance.GetCurrentSpeedMultiplier0to1() * _Cn.platformStretchFactor);
 
             for (int i = 0; i < mp_platformList.Count; i++)
             {
-                if (mp_platformList[i].GetTransform().position.z + (45f * speedMulitplier) >= posZ)
+                if (mp_platformList[i].GetTransform().position.z + (45f * speedMultiplier) >= posZ)
                 {
                     return i;
                 }
@@ -566,11 +565,11 @@ namespace InfiniteRunner.InfiniteGenerator
 
             int objectIndex = infiniteObjectManager.LocalIndexToObjectIndex(localIndex, ObjectType.Scene);
 
-            InfiniteObject audioInfiniteObject = infiniteObjectHistory.ObjectSpawned(objectIndex, 0f, rotation.eulerAngles.y, ObjectType.Scene, scene);
+            InfiniteObject previousTop = infiniteObjectHistory.ObjectSpawned(objectIndex, 0f, rotation.eulerAngles.y, ObjectType.Scene, scene);
 
-            if (audioInfiniteObject != null)
+            if (previousTop != null)
             {
-                audioInfiniteObject.SetInfiniteObjectParent(scene);
+                previousTop.SetInfiniteObjectParent(scene);
             }
             else
             {
@@ -630,7 +629,7 @@ namespace InfiniteRunner.InfiniteGenerator
                         float speedMultiplier = 1f;
                         if (PlayerController.instance != null)
                         {
-                            speedMultiplier += PlayerController.instance.GetCurrentSpeedMultiplier0to1() * 0.4f;
+                            speedMultiplier += PlayerController.instance.GetCurrentSpeedMultiplier0to1() * _Cn.platformStretchFactor;
                         }
 
                         if (lastPlayerTransform.InverseTransformPoint(infiniteObject.GetTransform().position).z < (45f * speedMultiplier + removeHorizon) * -1)
@@ -662,14 +661,14 @@ namespace InfiniteRunner.InfiniteGenerator
 
             if (currentPlayerPlatform.respawnPoints.Length == 0)
             {
-                MoveObjects(-1f * 15f, playerTransform);
+                MoveObjects(-1f * _Cn.extraReviveDistance, playerTransform);
                 return Vector3.zero;
             }
 
             float speedMultiplier = 1f;
             if (PlayerController.instance != null)
             {
-                speedMultiplier += PlayerController.instance.GetCurrentSpeedMultiplier0to1() * 0.4f;
+                speedMultiplier += PlayerController.instance.GetCurrentSpeedMultiplier0to1() * _Cn.platformStretchFactor;
             }
 
             // Find respawn position closest to player
@@ -792,10 +791,10 @@ namespace InfiniteRunner.InfiniteGenerator
             Transform worldObstaclesTransform = mp_platformList[platformIndex].transform.GetChild(0).Find("WorldObstacles");
             if (worldObstaclesTransform != null)
             {
-                Transform tmpTransform = (obstacleIndex >= 0 && obstacleIndex < worldObstaclesTransform.childCount) ? worldObstaclesTransform.GetChild(obstacleIndex) : null;
-                if (tmpTransform != null)
+                Transform obstacleTransform = (obstacleIndex >= 0 && obstacleIndex < worldObstaclesTransform.childCount) ? worldObstaclesTransform.GetChild(obstacleIndex) : null;
+                if (obstacleTransform != null)
                 {
-                    tmpTransform.gameObject.SetActive(false);
+                    obstacleTransform.gameObject.SetActive(false);
                 }
                 else
                 {
