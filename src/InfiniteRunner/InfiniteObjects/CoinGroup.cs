@@ -7,7 +7,7 @@ namespace InfiniteRunner.InfiniteObjects
         [SerializeField] private CoinPoolType coinType;
         [Range(0f, 1f)] public float appearanceChance = 1f;
 
-        GameObject coinPool = null;
+        GameObject pooledCoins = null;
 
         public override void Awake()
         {
@@ -16,29 +16,29 @@ namespace InfiniteRunner.InfiniteObjects
 
         public override void OnEnable()
         {
-            // When the roll fails, no group is taken and coinPool stays null. base.OnEnable is
+            // When the roll fails, no group is taken and pooledCoins stays null. base.OnEnable is
             // skipped too, so no alternate position is rolled.
             if (Random.value > appearanceChance)
             {
                 return;
             }
 
-            coinPool = CoinPool.instance.GetCoins(coinType);
-            coinPool.transform.parent = thisTransform;
-            coinPool.transform.localPosition = Vector3.zero;
-            coinPool.SetActive(true);
+            pooledCoins = CoinPool.instance.GetCoins(coinType);
+            pooledCoins.transform.parent = thisTransform;
+            pooledCoins.transform.localPosition = Vector3.zero;
+            pooledCoins.SetActive(true);
             base.OnEnable();
         }
 
         public override void OnDisable()
         {
-            if (coinPool != null)
+            if (pooledCoins != null)
             {
                 // The group is returned later by the pool's coroutine. Dictionary.Add throws if
                 // the same object is already queued.
-                CoinPool.instance.PutBackDict.Add(coinPool, coinType);
-                coinPool.SetActive(false);
-                coinPool = null;
+                CoinPool.instance.PutBackDict.Add(pooledCoins, coinType);
+                pooledCoins.SetActive(false);
+                pooledCoins = null;
             }
             base.OnDisable();
         }

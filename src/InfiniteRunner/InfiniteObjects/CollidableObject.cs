@@ -46,11 +46,11 @@ namespace InfiniteRunner.InfiniteObjects
                 {
                     // With two alternates, Range(0, 3) yields 0, 1 or 2. A roll of 2 keeps the
                     // start position, so each outcome has a one-in-three chance.
-                    int rng = 1 + altRelPositions.Count;
-                    int num = Random.Range(0, rng);
-                    if (num < altRelPositions.Count)
+                    int outcomeCount = 1 + altRelPositions.Count;
+                    int pick = Random.Range(0, outcomeCount);
+                    if (pick < altRelPositions.Count)
                     {
-                        thisTransform.localPosition = startPositionLocal + altRelPositions[num];
+                        thisTransform.localPosition = startPositionLocal + altRelPositions[pick];
                     }
                 }
             }

@@ -51,9 +51,8 @@ namespace InfiniteRunner.InfiniteObjects
 
             willActivate = false;
             moving = false;
-            float r = UnityEngine.Random.value;
             // A chance of 1 always activates, and 0 activates only if Random.value is exactly 0.
-            if (r <= chance)
+            if (UnityEngine.Random.value <= chance)
             {
                 willActivate = true;
                 StartCoroutine(CheckForRange());
@@ -94,8 +93,8 @@ namespace InfiniteRunner.InfiniteObjects
                 // the start position.
                 if (maxMoveDistSqr > 0)
                 {
-                    float a = (transform.localPosition - startPosition).sqrMagnitude;
-                    if (a > maxMoveDistSqr)
+                    float movedDistSqr = (transform.localPosition - startPosition).sqrMagnitude;
+                    if (movedDistSqr > maxMoveDistSqr)
                         moving = false;
                 }
             }
