@@ -96,8 +96,8 @@ namespace InfiniteRunner.InfiniteObjects
         private void SetStartingPosition()
         {
             thisTransform.localPosition = startPositionLocal;
-            float forwardSpeedForCurrentLvl = _startMoveDistance / playerController.GetForwardSpeedForCurrentDistance();
-            float secondsToMove = Mathf.Min(maxSecondsMoving, forwardSpeedForCurrentLvl * playerController.GetCurrentSpeedMultiplier0to1());
+            float secondsToCoverStartDistance = _startMoveDistance / playerController.GetForwardSpeedForCurrentDistance();
+            float secondsToMove = Mathf.Min(maxSecondsMoving, secondsToCoverStartDistance * playerController.GetCurrentSpeedMultiplier0to1());
             thisTransform.Translate(moveVec * secondsToMove, Space.Self);
         }
 
@@ -167,17 +167,17 @@ namespace InfiniteRunner.InfiniteObjects
                 // clamping and flipping the sign of the horizontal speed.
                 if (horizontalSpeedInitial != 0 && maxMoveDistSqr == 0)
                 {
-                    if (thisTransform.localPosition.x > 2.0f)
+                    if (thisTransform.localPosition.x > _Cn.slotDistance)
                     {
                         Vector3 pos = thisTransform.localPosition;
-                        pos.x = 2.0f;
+                        pos.x = _Cn.slotDistance;
                         thisTransform.localPosition = pos;
                         horizontalSpeedInitial *= -1;
                     }
-                    else if (thisTransform.localPosition.x < -2.0f)
+                    else if (thisTransform.localPosition.x < -_Cn.slotDistance)
                     {
                         Vector3 pos = thisTransform.localPosition;
-                        pos.x = -2.0f;
+                        pos.x = -_Cn.slotDistance;
                         thisTransform.localPosition = pos;
                         horizontalSpeedInitial *= -1;
                     }
@@ -228,7 +228,7 @@ namespace InfiniteRunner.InfiniteObjects
                 {
                     // After a revive the obstacle is pushed ahead so the gap to the player matches
                     // the trigger distance stretched by up to 40 percent at top speed.
-                    float multiplier = 1 + playerController.GetCurrentSpeedMultiplier0to1() * 0.4f;
+                    float multiplier = 1 + playerController.GetCurrentSpeedMultiplier0to1() * _Cn.platformStretchFactor;
                     float maxDist = Mathf.Sqrt(startMoveSquaredDistance) * multiplier;
                     float distToPlayer = Vector3.Magnitude(thisTransform.position - playerController.transform.position);
                     float secondsToMove = (maxDist - distToPlayer) / PlayerController.instance.GetForwardSpeedForCurrentDistance();
