@@ -408,7 +408,7 @@ namespace InfiniteRunner.Player
                 CurrentSlotPosition = SlotPosition.Center;
                 // Each lane is 2 units wide, so Left is at x = -2, Center at x = 0 and Right at x
                 // = 2.
-                NextHorizontalPosition = (int)CurrentSlotPosition * 2f;
+                NextHorizontalPosition = (int)CurrentSlotPosition * _Cn.slotDistance;
                 TotalMoveDistance = 0f;
                 achDict[AchVars.distance_tempSlotChange] = 0;
                 TotalMoveDistReference_Normal = 0f;
@@ -534,26 +534,26 @@ namespace InfiniteRunner.Player
             if(!isPlayerActive || m_Animator == null)
                 return;
 
-            bool isNotGrinding = true;
+            bool isOnSnow = true;
             if(isJumping) {
-                isNotGrinding = false;
+                isOnSnow = false;
                 jumpCurTime += deltaTime;
                 // Runs past 1 when the landing check is delayed. The parabola then keeps falling
                 // below the start height.
-                float jumpPercentage = jumpCurTime / jumpSpeed; // 0f to 1f
-                float lim1_where_0_jumpsUp_1_jumpsDown = jumpIsDrop ? 0 : 1; 
+                float jumpPercentage = jumpCurTime / jumpDuration; // 0f to 1f
+                float riseFactor = jumpIsDrop ? 0 : 1; 
                 // A normal jump is 1-(2p-1)^2, rising to the peak at p=0.5 and back to 0 at p=1. A
                 // drop uses -(2p)^2, falling only. The result is scaled by 2.4 times the strength,
                 // so a strength-1 jump peaks 2.4 units up.
-                float addY = (-Mathf.Pow(2f * jumpPercentage - lim1_where_0_jumpsUp_1_jumpsDown, 2f) // want value between -1 and 0
-                            + lim1_where_0_jumpsUp_1_jumpsDown) * (2.4f * jumpStrengthMultiplier); // scale
+                float addY = (-Mathf.Pow(2f * jumpPercentage - riseFactor, 2f) // want value between -1 and 0
+                            + riseFactor) * (_Cn.jumpNormalHeight * jumpStrengthMultiplier); // scale
 
                 if(IsSliding && !jumpIsDrop) {
                     // reduce jump height if sliding after jump
-                    float slideJumpPercentage = (jumpCurTime - airSlideStartTime) / jumpSpeed;
+                    float slideJumpPercentage = (jumpCurTime - airSlideStartTime) / jumpDuration;
                     // Ducking in the air replaces the arc with a steeper fall that starts from the
                     // height where the duck began. Min keeps whichever of the two is lower.
-                    float newAddY = -Mathf.Pow(4f * slideJumpPercentage, 2f) * (2.4f * jumpStrengthMultiplier);
+                    float newAddY = -Mathf.Pow(4f * slideJumpPercentage, 2f) * (_Cn.jumpNormalHeight * jumpStrengthMultiplier);
                     addY = Mathf.Min(addY, newAddY + (airSlideStartY - jumpStartY));
                 }
 
@@ -597,7 +597,7 @@ namespace InfiniteRunner.Player
                 // check the raycasts
 
                 Vector3 cast_pos1 = thisTransform.position;
-                cast_pos1.x = (int)CurrentSlotPosition * 2f;
+                cast_pos1.x = (int)CurrentSlotPosition * _Cn.slotDistance;
                 // cast for the lane you're going into
                 if(Physics.Raycast(cast_pos1 + playerRayStart * thisTransform.up, -thisTransform.up, out hityUnderneath, Mathf.Infinity, _Cn.layer_Obstacle_ForRaycast)) {
                     isOnEdge = true; 
@@ -605,8 +605,8 @@ namespace InfiniteRunner.Player
 
                 Vector3 cast_pos2 = thisTransform.position;
                 // The source lane is on the side of current x relative to the target lane centre.
-                int leftOrRight = thisTransform.position.x < (int)CurrentSlotPosition * 2f ? -1 : 1;
-                cast_pos2.x = ((int)CurrentSlotPosition + leftOrRight) * 2f;
+                int leftOrRight = thisTransform.position.x < (int)CurrentSlotPosition * _Cn.slotDistance ? -1 : 1;
+                cast_pos2.x = ((int)CurrentSlotPosition + leftOrRight) * _Cn.slotDistance;
                 // cast for the lane you start from
                 if(Physics.Raycast(cast_pos2 + playerRayStart * thisTransform.up, -thisTransform.up, out hityUnderneath_Left, Mathf.Infinity, _Cn.layer_Obstacle_ForRaycast)) {
                     isOnEdge_Left = true;
@@ -625,17 +625,17 @@ namespace InfiniteRunner.Player
                 }
 
                 if(hit.transform.tag.Contains("Grind")) {
-                    isNotGrinding = false;
+                    isOnSnow = false;
                     if(m_Animator.GetInteger("Grind") == 0) {
                         // A 360 jump (index 3) must come within 0.5 of the rail to start a grind.
                         // Other states allow 2.5.
-                        float deltaY = (m_Animator.GetInteger("Jump") == 3) ? 0.5f : 2.5f;
+                        float deltaY = (m_Animator.GetInteger("Jump") == (int)MyAnimationJumps._360) ? 0.5f : 2.5f;
                         if(JumpDeltaY < 0.01f) {
                             // begin grind
                             if(base.transform.position.y - hit.point.y < deltaY) {
                                 // Random.Range with an int upper bound is exclusive, so this picks
                                 // 1..6 normally and 5..6 after a 360.
-                                int randomGrindAnim = UnityEngine.Random.Range(m_Animator.GetInteger("Jump") == 3 ? 5 : 1, Enum.GetNames(typeof(MyAnimationGrinds)).Length);
+                                int randomGrindAnim = UnityEngine.Random.Range(m_Animator.GetInteger("Jump") == (int)MyAnimationJumps._360 ? (int)MyAnimationGrinds.Five : (int)MyAnimationGrinds.One, Enum.GetNames(typeof(MyAnimationGrinds)).Length);
                                 SetAnimatorInt("Grind", randomGrindAnim);
                                 StartAnimationTrigger(MyAnimationTriggers.Grind_Trigger, false);
                             }
@@ -701,13 +701,13 @@ namespace InfiniteRunner.Player
                     || hit.transform.CompareTag("SnowGroomer")
                     || hit.transform.CompareTag("ElectricBox"))
                     {
-                        isNotGrinding = false;
+                        isOnSnow = false;
                     }
                 }
 
                 if(hit.transform.CompareTag("Halfpipe"))
                 {
-                    isNotGrinding = false;
+                    isOnSnow = false;
                     if(isJumping) {
                         // A halfpipe landing counts only while descending, near the ray start and
                         // centred in a lane.
@@ -743,7 +743,7 @@ namespace InfiniteRunner.Player
                 }
                 else if(hit.transform.CompareTag("Ramp")) { // also rampUp and rampUp_Fire
                     if(!isOnRamp) {
-                        isNotGrinding = false;
+                        isOnSnow = false;
                         audioManager.PlaySoundEffect(SoundEffects.RampUp);
                         isOnRamp = true;
                     }
@@ -842,7 +842,7 @@ namespace InfiniteRunner.Player
                             if(isOnEdge && hityUnderneath.transform != null/* null => extra lane*/) {
                                 fallSize = thisTransform.position.y - hityUnderneath.point.y;
                             }
-                            if(fallSize > 2) {
+                            if(fallSize > _Cn.fallAnimMinDist) {
                                 StartAnimationTrigger(MyAnimationTriggers.Fall_Trigger, false);
                             }
 
@@ -908,10 +908,10 @@ namespace InfiniteRunner.Player
             }
             // Snow effects are on only while no rail, ramp, jump or vehicle top is under the
             // rider.
-            if(isNotGrinding && wasOnSnow == false) {
+            if(isOnSnow && wasOnSnow == false) {
                 setSnowEffects(true);
             }
-            else if(!isNotGrinding && wasOnSnow) {
+            else if(!isOnSnow && wasOnSnow) {
                 setSnowEffects(false);
             }
         }
@@ -1050,11 +1050,11 @@ namespace InfiniteRunner.Player
             else {
                 // Updates the position of the remote player without affecting anything
                 float remoteOffsetToMe = TotalMoveDistance - instance.TotalMoveDistance;
-                Vector3 pensPos = thisTransform.position;
-                pensPos.z = remoteOffsetToMe;
-                thisTransform.position = pensPos;
+                Vector3 newPos = thisTransform.position;
+                newPos.z = remoteOffsetToMe;
+                thisTransform.position = newPos;
 
-                if(remoteOffsetToMe > 0 && TotalMoveDistance > lastMomentumMoveDist + 10 && ! InAir()) {
+                if(remoteOffsetToMe > 0 && TotalMoveDistance > lastMomentumMoveDist + _Cn.momentumInterval && ! InAir()) {
                     lastMomentumMoveDist = TotalMoveDistance;
                 }
             }
@@ -1204,7 +1204,7 @@ namespace InfiniteRunner.Player
 
         public void SetCurrentSlotPosition(SlotPosition slot) {
             CurrentSlotPosition = slot;
-            NextHorizontalPosition = (int)CurrentSlotPosition * 2f;
+            NextHorizontalPosition = (int)CurrentSlotPosition * _Cn.slotDistance;
         }
 
         public bool IsMovingHorizontally(SlotPosition slot) {
@@ -1383,7 +1383,7 @@ namespace InfiniteRunner.Player
 
         float jumpCurTime;
         float jumpStartY;
-        float jumpSpeed;
+        float jumpDuration;
         bool jumpIsDrop;
         float jumpStrengthMultiplier;
 
@@ -1401,8 +1401,8 @@ namespace InfiniteRunner.Player
             jumpIsDrop = drop;
             // Duration runs from 0.75 s at minimum speed to 0.525 s at maximum, then is lengthened
             // by 60% per unit of extra strength. For example, strength 2 gives 1.6x.
-            jumpSpeed = 0.75f - GetCurrentSpeedMultiplier0to1() * 0.22500002f; // faster at higher speeds
-            jumpSpeed *= (1 + (jumpStrengthMultiplier - 1) * 0.6f); // faster at higher strengths (flatten the curve a little)
+            jumpDuration = _Cn.jumpNormalMinSpeedDuration - GetCurrentSpeedMultiplier0to1() * (_Cn.jumpNormalMinSpeedDuration - _Cn.jumpNormalMaxSpeedDuration); // faster at higher speeds
+            jumpDuration *= (1 + (jumpStrengthMultiplier - 1) * 0.6f); // faster at higher strengths (flatten the curve a little)
 
             jumpCurTime = 0;
             // The next steps of PlayerPositionUpdate drive the arc.
@@ -1584,7 +1584,7 @@ namespace InfiniteRunner.Player
                 }
 
                 // Lasts 0.75 s at minimum speed and 0.6 s at maximum.
-                slideData.duration = 0.75f * (1f - GetCurrentSpeedMultiplier0to1() * 0.2f); //faster at higher speeds
+                slideData.duration = _Cn.slideDuration * (1f - GetCurrentSpeedMultiplier0to1() * 0.2f); //faster at higher speeds
                 // A repeated duck restarts the timer, and the colliders stay shrunk.
                 if(IsSliding && slideRoutine != null) {
                     StopCoroutine(slideRoutine);
@@ -1598,9 +1598,9 @@ namespace InfiniteRunner.Player
                         Vector3 newColliderCenter = magnetColliderCenterDefault;
                         newColliderCenter.y *= 0.5f;
                         thisMagnetBoxCollider.center = newColliderCenter;
-                        newColliderCenter = magnetColliderSizeDefault;
-                        newColliderCenter.y *= 0.5f;
-                        thisMagnetBoxCollider.size = newColliderCenter;
+                        Vector3 newColliderSize = magnetColliderSizeDefault;
+                        newColliderSize.y *= 0.5f;
+                        thisMagnetBoxCollider.size = newColliderSize;
                     }
                 }
                 IsSliding = true;
@@ -1728,12 +1728,12 @@ namespace InfiniteRunner.Player
                     if(isFullCollision) {
                         CanvasLogicInGame.instance.ActivateOverlay(0.8f, false);
                         obstacle.gameObject.SetActive(false);
-                        TargetOffsetDist += -20f;
+                        TargetOffsetDist += _Cn.slow_obstacleFullInner;
                     }
                     else {
                         CanvasLogicInGame.instance.ActivateOverlay(0.5f, false);
                         obstacle.gameObject.SetActive(false);
-                        TargetOffsetDist += -10f;
+                        TargetOffsetDist += _Cn.slow_obstacleHalfInner;
                     }
 
                     // Only ranks in front of last relay the removal, presumably because riders
@@ -1803,13 +1803,13 @@ namespace InfiniteRunner.Player
         {
             switch(type) {
                 case BoostTypes.SpeedIncrease:
-                    TargetOffsetDist += 9.0f;
+                    TargetOffsetDist += _Cn.fast_boostFloor;
                     break;
                 case BoostTypes.SpeedDecrease:
-                    TargetOffsetDist += -4f;
+                    TargetOffsetDist += _Cn.slow_boostFloor;
                     break;
                 case BoostTypes.SnowLineMomentum:
-                    TargetOffsetDist += 1;
+                    TargetOffsetDist += _Cn.fast_momentum;
                     break;
             }
         }
