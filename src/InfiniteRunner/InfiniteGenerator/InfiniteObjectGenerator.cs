@@ -676,9 +676,9 @@ namespace InfiniteRunner.InfiniteGenerator
             float closestDistance = 99999f;
             foreach (Vector3 relativeRespawnPoint in currentPlayerPlatform.respawnPoints)
             {
-                Vector3 orignalRelativeRespawnPoint = relativeRespawnPoint;
-                orignalRelativeRespawnPoint.z *= speedMultiplier;
-                Vector3 globalRespawnPoint = currentPlayerPlatform.transform.position + orignalRelativeRespawnPoint;
+                Vector3 scaledRespawnPoint = relativeRespawnPoint;
+                scaledRespawnPoint.z *= speedMultiplier;
+                Vector3 globalRespawnPoint = currentPlayerPlatform.transform.position + scaledRespawnPoint;
 
                 float distance = (globalRespawnPoint - playerTransform.position).magnitude;
                 if (closestPositionPoint != Vector3.zero)

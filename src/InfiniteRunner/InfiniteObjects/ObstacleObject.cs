@@ -33,12 +33,12 @@ namespace InfiniteRunner.InfiniteObjects
 
             // A nonzero value means the player is changing lanes; its sign gives the direction of
             // the sideways check.
-            float horizontalObstacle = pc.NextHorizontalPosition - pc.transform.position.x;
+            float xStrafe = pc.NextHorizontalPosition - pc.transform.position.x;
 
-            if (horizontalObstacle != 0f)
+            if (xStrafe != 0f)
             {
                 RaycastHit hit;
-                Vector3 dir = Vector3.right * (horizontalObstacle > 0 ? 1 : -1);
+                Vector3 dir = Vector3.right * (xStrafe > 0 ? 1 : -1);
                 // The capsule starts two radii behind the player in the travel direction and is
                 // trimmed slightly at top and bottom so floor and ceiling are not hit.
                 Vector3 pos = other.transform.position + Vector3.up * (playerCollider.radius + 0.04f) - dir * playerCollider.radius * 2;
@@ -50,7 +50,7 @@ namespace InfiniteRunner.InfiniteObjects
                     // top collision follows.
                     if (!hit.transform.CompareTag("Halfpipe"))
                     {
-                        pc.ObstacleCollisionFromSide(horizontalObstacle);
+                        pc.ObstacleCollisionFromSide(xStrafe);
                     }
                     return;
                 }

@@ -50,8 +50,8 @@ namespace InfiniteRunner.Player {
       // Old children are removed first so boards never stack their attachments.
       foreach (Transform child in boardObj.transform) Destroy(child.gameObject);
       foreach (Transform child in newBoardPrefab.transform) {
-        var _t = Instantiate(child, boardObj.transform);
-        if (isUI) _t.ChangeLayersRecursively(_Cn.layer_3DGUI);
+        var copy = Instantiate(child, boardObj.transform);
+        if (isUI) copy.ChangeLayersRecursively(_Cn.layer_3DGUI);
       }
     }
 

@@ -932,9 +932,9 @@ namespace InfiniteRunner.Player
             }
 
             // Toggle Particle Effects while Riding
-            ParticleSystem[] Ps = charManager.GetActiveCharModelHelper().snowlineParticles;
-            foreach(ParticleSystem P in Ps) {
-                ParticleSystem.EmissionModule sparkEmission = P.emission;
+            ParticleSystem[] snowParticles = charManager.GetActiveCharModelHelper().snowlineParticles;
+            foreach(ParticleSystem snowParticle in snowParticles) {
+                ParticleSystem.EmissionModule sparkEmission = snowParticle.emission;
                 sparkEmission.enabled = state;
             }
         }
