@@ -55,8 +55,7 @@ public class RewardedVideo : MonoBehaviour
 			// seconds; for example 36,000,000,000 ticks are 3600 s.
 			seconds_passed = (now.ToFileTimeUtc() - timeWatchedRewardedVideo) / 10000000;
 
-			// Four hours is 14400 seconds.
-			if (seconds_passed > 4 * 3600)
+			if (seconds_passed > _Cn.rewardAdLimitSeconds)
 			{
 				countdownText.text = "Free";
 				if (countdownIconWait.gameObject.activeSelf)
@@ -67,16 +66,16 @@ public class RewardedVideo : MonoBehaviour
 			}
 			else
 			{
-				float prettyTime = (4 * 3600) - seconds_passed;
+				float secondsLeft = _Cn.rewardAdLimitSeconds - seconds_passed;
 				// Under one minute left still reads "0h 1m" so the label never shows zero while
 				// the video is locked.
-				if (prettyTime < 60.0f)
+				if (secondsLeft < 60.0f)
 				{
 					countdownText.text = "0h 1m";
 				}
 				else
 				{
-					countdownText.text = _Cn.TransformFloatIntoTime(prettyTime);
+					countdownText.text = _Cn.TransformFloatIntoTime(secondsLeft);
 				}
 
 				if (countdownIconReady.gameObject.activeSelf)
@@ -99,7 +98,7 @@ public class RewardedVideo : MonoBehaviour
 		// Recomputed here instead of using the coroutine value, which can be up to a second old.
 		seconds_passed = (now.ToFileTimeUtc() - timeWatchedRewardedVideo) / 10000000;
 
-		if (seconds_passed < (4 * 3600))
+		if (seconds_passed < _Cn.rewardAdLimitSeconds)
 		{
 			PersistentUI.instance.ShowInfoPanel("You can watch the next video once the countdown is finished.");
 			return;
