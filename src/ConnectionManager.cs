@@ -220,12 +220,10 @@ public class ConnectionManager : MonoBehaviour
                     aManager.CompleteAchievement(lokalAch, false, false);
                 }
             }
-            if (_resp.BaseData.ContainsKey("scriptData") &&((GSTypedResponse)_resp).ScriptData.ContainsKey("stats")) {
-                GSData script = _resp.ScriptData.GetGSData("stats");
+            if (_resp.BaseData.ContainsKey("scriptData") && _resp.ScriptData.ContainsKey("stats")) {
+                GSData stats = _resp.ScriptData.GetGSData("stats");
 
-                IDictionary<string, System.Object> scriptDic = script.BaseData;
-
-                foreach (KeyValuePair<string, System.Object> entry in scriptDic)
+                foreach (KeyValuePair<string, System.Object> entry in stats.BaseData)
 
                 {
                     string dbStatData = (string)entry.Value;
