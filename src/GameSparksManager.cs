@@ -193,17 +193,17 @@ public class GameSparksManager : MonoBehaviour, INetwork
     {
         new FindPendingMatchesRequest()
                                 .SetMatchShortCode("test_game")
-                                .Send((resp2) => {
-                                    if (!resp2.HasErrors)
+                                .Send((response) => {
+                                    if (!response.HasErrors)
                                     {
-                                        Debug.LogWarning(resp2.JSONString);
+                                        Debug.LogWarning(response.JSONString);
                                         List<PendingMatchDetails> pendingMatches = new List<PendingMatchDetails>();
 
                                         // The list is null when the response has no pendingMatches
                                         // key, and iterating it directly would throw.
-                                        if (resp2.BaseData.GetGSDataList("pendingMatches") != null)
+                                        if (response.BaseData.GetGSDataList("pendingMatches") != null)
                                         {
-                                            foreach (GSData gsd in resp2.BaseData.GetGSDataList("pendingMatches"))
+                                            foreach (GSData gsd in response.BaseData.GetGSDataList("pendingMatches"))
                                             {
                                                 pendingMatches.Add(new PendingMatchDetails(gsd));
                                             }
@@ -216,7 +216,7 @@ public class GameSparksManager : MonoBehaviour, INetwork
                                     }
                                     else
                                     {
-                                        if (resp2.Errors.GetString("match") == "NOT_IN_PROGRESS")
+                                        if (response.Errors.GetString("match") == "NOT_IN_PROGRESS")
                                         {
                                             Debug.LogError("No Match Found...");
                                         }
@@ -553,8 +553,7 @@ public class GameSparksManager : MonoBehaviour, INetwork
     {
         using (RTData sendRTData = RTData.Get())
         {
-            ArraySegment<byte> Bytes = new ArraySegment<byte>(trackArray);
-            InfiniteRunner.Game.GameManager.instance.SendRTData((int)RPC_ACTION.SendTrack, GameSparksRT.DeliveryIntent.RELIABLE, Bytes);
+            InfiniteRunner.Game.GameManager.instance.SendRTData((int)RPC_ACTION.SendTrack, GameSparksRT.DeliveryIntent.RELIABLE, new ArraySegment<byte>(trackArray));
         }
     }
 
@@ -572,8 +571,7 @@ public class GameSparksManager : MonoBehaviour, INetwork
     {
         using (RTData sendRTData = RTData.Get())
         {
-            ArraySegment<byte> Bytes = new ArraySegment<byte>(collArray);
-            InfiniteRunner.Game.GameManager.instance.SendRTData((int)RPC_ACTION.SendCollidables, GameSparksRT.DeliveryIntent.RELIABLE, Bytes);
+            InfiniteRunner.Game.GameManager.instance.SendRTData((int)RPC_ACTION.SendCollidables, GameSparksRT.DeliveryIntent.RELIABLE, new ArraySegment<byte>(collArray));
         }
     }
     public void RPC_Send_DeactivateCollidable(int collIndex)
@@ -622,7 +620,6 @@ public class GameSparksManager : MonoBehaviour, INetwork
             if (!response.HasErrors)
             {
                 Debug.Log("SUCCESS: Got VirtualGoodsList Response");
-                GSData scriptData = response.ScriptData;
                 GSEnumerable<ListVirtualGoodsResponse._VirtualGood> virtualGoods = response.VirtualGoods;
                 foreach (ListVirtualGoodsResponse._VirtualGood item in virtualGoods)
                 {
@@ -963,9 +960,9 @@ public class GameSparksManager : MonoBehaviour, INetwork
             // When switching is forbidden, an ACCOUNT_SWITCH error means the Google account
             // already belongs to another player. That case is passed on as a switch, with the
             // other account's summary, and not treated as a failure.
-            bool result = response.HasErrors && response.Errors.ContainsKey("errorOnSwitch") == true ? response.Errors.GetString("errorOnSwitch").Equals("ACCOUNT_SWITCH") : false;
+            bool isAccountSwitch = response.HasErrors && response.Errors.ContainsKey("errorOnSwitch") == true ? response.Errors.GetString("errorOnSwitch").Equals("ACCOUNT_SWITCH") : false;
 
-            if (result || !response.HasErrors)
+            if (isAccountSwitch || !response.HasErrors)
             {
                 string switchDisplayName = string.Empty;
                 int switchAmountSkipass = 0;
@@ -999,7 +996,7 @@ public class GameSparksManager : MonoBehaviour, INetwork
                     
                 }
 
-                _authcallback(response, result, switchDisplayName, switchAmountSkipass, switchHighscore);
+                _authcallback(response, isAccountSwitch, switchDisplayName, switchAmountSkipass, switchHighscore);
 
             }
             else
@@ -1040,7 +1037,7 @@ public class GameSparksManager : MonoBehaviour, INetwork
         {
             // The sent value is milliseconds since 1970-01-01 UTC. For example, 2 seconds after
             // the epoch sends 2000.
-            sendRTData.SetLong(1, (long)((TimeSpan)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0))).TotalMilliseconds);
+            sendRTData.SetLong(1, (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0)).TotalMilliseconds);
             InfiniteRunner.Game.GameManager.instance.SendRTData((int)RPC_ACTION.SyncClock, GameSparksRT.DeliveryIntent.RELIABLE, sendRTData, new int[] { 0 });
         }
     }
