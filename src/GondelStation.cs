@@ -7,7 +7,7 @@ public class GondelStation : MonoBehaviour
     public Transform gondelParent;
     public Transform splineParent;
 
-    private LTSpline cr;
+    private LTSpline spline;
     private GameObject avatar1;
 
     private void OnEnable()
@@ -29,7 +29,7 @@ public class GondelStation : MonoBehaviour
         pathArray[pathList.Count + 1] = pathList[0].position;
         pathArray[pathList.Count + 2] = pathList[1].position;
 
-        this.cr = new LTSpline(pathArray);
+        this.spline = new LTSpline(pathArray);
 
         GameManager.instance.OnPauseGame += GamePaused;
     }
@@ -47,7 +47,7 @@ public class GondelStation : MonoBehaviour
             // Cabins start 3 s apart on a 21 s loop, so seven cabins would spread evenly around
             // it.
             LeanTween.delayedCall(delay, () =>
-            LeanTween.moveLocal(child.gameObject, this.cr, 21.0f).setOrientToPath(true).setRepeat(-1).setEase(LeanTweenType.linear)
+            LeanTween.moveLocal(child.gameObject, this.spline, 21.0f).setOrientToPath(true).setRepeat(-1).setEase(LeanTweenType.linear)
             );
             delay += 3f;
         }        

@@ -9,8 +9,8 @@ public class InputController : MonoBehaviour
     private PlayerController playerController;
 	private GameManager gameManager;
 
-    private Vector2[] fingerDown = new Vector2[5];
-    private Vector2[] fingerUp = new Vector2[5];
+    private Vector2[] touchCurrent = new Vector2[5];
+    private Vector2[] touchStart = new Vector2[5];
     private bool[] acceptInput = new bool[5];
 
     private const float SWIPE_THRESHOLD = 30f;
@@ -77,15 +77,15 @@ public class InputController : MonoBehaviour
 
                 if (t.phase == TouchPhase.Began)
                 {
-                    // fingerUp keeps the start point of the touch, and fingerDown follows its
+                    // touchStart keeps the start point of the touch, and touchCurrent follows its
                     // current position.
                     acceptInput[i] = true;
-                    fingerUp[i] = t.position;
-                    fingerDown[i] = t.position;
+                    touchStart[i] = t.position;
+                    touchCurrent[i] = t.position;
                 }
                 else if (acceptInput[i])
                 {
-                    fingerDown[i] = t.position;
+                    touchCurrent[i] = t.position;
                     CheckSwipe(i);
                 }
             }
@@ -118,39 +118,39 @@ public class InputController : MonoBehaviour
         if (VerticalMove(index) > SWIPE_THRESHOLD && VerticalMove(index) > HorizontalValMove(index))
         {
             acceptInput[index] = false;
-            if (fingerDown[index].y - fingerUp[index].y > 0)
+            if (touchCurrent[index].y - touchStart[index].y > 0)
             {
                 OnSwipeUp();
             }
-            else if (fingerDown[index].y - fingerUp[index].y < 0)
+            else if (touchCurrent[index].y - touchStart[index].y < 0)
             {
                 OnSwipeDown();
             }
-            fingerUp[index] = fingerDown[index];
+            touchStart[index] = touchCurrent[index];
         }
         else if (HorizontalValMove(index) > SWIPE_THRESHOLD && HorizontalValMove(index) > VerticalMove(index))
         {
             acceptInput[index] = false;
-            if (fingerDown[index].x - fingerUp[index].x > 0)
+            if (touchCurrent[index].x - touchStart[index].x > 0)
             {
                 OnSwipeRight();
             }
-            else if (fingerDown[index].x - fingerUp[index].x < 0)
+            else if (touchCurrent[index].x - touchStart[index].x < 0)
             {
                 OnSwipeLeft();
             }
-            fingerUp[index] = fingerDown[index];
+            touchStart[index] = touchCurrent[index];
         }
     }
 
     private float VerticalMove(int index)
     {
-        return Mathf.Abs(fingerDown[index].y - fingerUp[index].y);
+        return Mathf.Abs(touchCurrent[index].y - touchStart[index].y);
     }
 
     private float HorizontalValMove(int index)
     {
-        return Mathf.Abs(fingerDown[index].x - fingerUp[index].x);
+        return Mathf.Abs(touchCurrent[index].x - touchStart[index].x);
     }
 
     private void OnSwipeUp()
