@@ -78,7 +78,7 @@ public abstract class CarouselRing : CarouselBase
 
         ShowNeighborsOnly();
 
-        float indexDegree = ((float)index / (float)items.Count) * 360; // angle of the 'active' item we would like to be on
+        float indexDegree = ((float)index / items.Count) * 360; // angle of the 'active' item we would like to be on
 
         // Offset is in items, so one full turn is offset equal to Count.
         float currentDegree = offset / items.Count * 360;

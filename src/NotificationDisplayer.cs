@@ -68,9 +68,8 @@ public class NotificationDisplayer : MonoBehaviour
                 Debug.LogError("Notification picture is not initialized");
                 return;
             }
-            RectTransform rt = image.transform as RectTransform;
             // Only the first Image found in the badge, which may be the badge itself, is scaled.
-            rt.transform.localScale = Vector3.one * scaleFactor;
+            image.transform.localScale = Vector3.one * scaleFactor;
         }
     }
     public const uint truncateAfter = 9;

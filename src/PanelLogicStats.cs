@@ -42,13 +42,13 @@ public class PanelLogicStats : MonoBehaviour
     {
         var stat = InfiniteRunner.Game.StatisticManager.instance;
 
-        playCountText.text = _Cn.BigNumberFormatted(stat.stats_PlayCount, 1000000000, false);
-        highestScoreText.text = _Cn.BigNumberFormatted((int)stat.stats_HighScore, 1000000000, false);
-        coinsCollectedText.text = _Cn.BigNumberFormatted(stat.stats_CoinsCollected, 1000000000, false);
-        skipassesCollectedText.text = _Cn.BigNumberFormatted(stat.stats_SkiPassesCollected, 1000000000, false);
-        totalTravelledText.text = _Cn.BigNumberFormatted((int)stat.stats_TotalTravelled, 1000000000, false);
+        playCountText.text = _Cn.BigNumberFormatted(stat.stats_PlayCount, _Cn.digits_10, false);
+        highestScoreText.text = _Cn.BigNumberFormatted((int)stat.stats_HighScore, _Cn.digits_10, false);
+        coinsCollectedText.text = _Cn.BigNumberFormatted(stat.stats_CoinsCollected, _Cn.digits_10, false);
+        skipassesCollectedText.text = _Cn.BigNumberFormatted(stat.stats_SkiPassesCollected, _Cn.digits_10, false);
+        totalTravelledText.text = _Cn.BigNumberFormatted((int)stat.stats_TotalTravelled, _Cn.digits_10, false);
         favoriteCharacter.text = stat.GetFavoriteCharacter();
-        dailyMissionsCompleted.text = _Cn.BigNumberFormatted(stat.stats_DailyMissionsCompleted, 1000000000, false);
+        dailyMissionsCompleted.text = _Cn.BigNumberFormatted(stat.stats_DailyMissionsCompleted, _Cn.digits_10, false);
 
         // Each call starts another clock loop; the loops run until the object is disabled.
         StartCoroutine(UpdateTimePlayer());

@@ -22,11 +22,11 @@ public class UsernameGetter : MonoBehaviour {
 		SetNameFromPlayerPrefs();
 		// Runs at start and again whenever account details load, so the label follows the stored
 		// value.
-		ConnectionManager.AccountDetailsSucceededEvent += new System.Action(SetNameFromPlayerPrefs);
+		ConnectionManager.AccountDetailsSucceededEvent += SetNameFromPlayerPrefs;
 	}
 
 	private void OnDestroy() {
-		ConnectionManager.AccountDetailsSucceededEvent -= new System.Action(SetNameFromPlayerPrefs);
+		ConnectionManager.AccountDetailsSucceededEvent -= SetNameFromPlayerPrefs;
 	}
 
 	public void SetNameFromPlayerPrefs() {
